@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using SeltatoLib;
 
 /// <summary>
 /// Plays an appear, then idle, then disappear sequence on every target, using the Normal clock.

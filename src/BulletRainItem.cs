@@ -13,7 +13,7 @@ public class BulletRainItem : WeaponItem
     {
         get
         {
-            return _weaponPerTier[Data.GetItemTiers(Data.WeaponType.Actif, index)][0].getItem(0).bulletSprite.color[0];
+            return ((BulletWeaponScriptable)_weaponPerTier[Data.GetItemTiers(Data.WeaponType.Actif, index)][0].getItem(0)).bulletSprite.color[0];
         }
     }
 

@@ -3,9 +3,7 @@ using System;
 using MUFC;
 using UnityEngine;
 using UnityEngine.UI;
-using Ionic.Zip;
 
-using static Data;
 
 public class DailyGifts : MonoBehaviour
 {

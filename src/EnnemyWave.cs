@@ -1,9 +1,8 @@
 using UnityEngine;
 using System;
-using PapierAMusique;
+using static PapierAMusique;
 using WimpNet;
 using System.Collections.Generic;
-using CREDITOR;
 
 /// <summary>
 /// Base for editor-authored waves; each wave spawns one enemy per entry in dec, spaced by

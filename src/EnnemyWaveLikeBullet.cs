@@ -1,10 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using PapierAMusique;
+using static PapierAMusique;
 using System.Collections.Generic;
 using WimpNet;
-using CREDITOR;
 
 /// <summary>
 /// Wave whose enemies are placed like bullets of bulletShape. Write puts tag 1 first so the reader

@@ -1,8 +1,6 @@
 using UnityEngine;
-using PapierAMusique;
 using System;
 using System.Collections.Generic;
-using WimpNet;
 using RectTransform = UnityEngine.RectTransform;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PapierAMusique;
 
 /// <summary>
 /// Ordered list of waves; error defers to the shared sequence check.

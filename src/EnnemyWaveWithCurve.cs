@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public interface IEnnemyWaveWithCurve : IMarkEnnemy
+public interface IEnnemyWaveWithCurve : IEnnemyWave
 {
     float percentSilent { get; }
     EnnemyWaveWithCurve.IPhase GetPhase(int i);
     int nPerCircle { get; }
+    int phasesLength { get; }
 }
 
 /// <summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
-using SeltatoLib;
 
 /// <summary>
 /// Owns the active weapon items, the cooldown button and the override wings. Awake must fill the
@@ -413,7 +411,7 @@ class ReloadingButton : MonoBehaviour
     private Coroutine _c;
     private bool _locked = false;
 
-    public void StartReloading(float duration, PapierAMusique.Mode mode, Action onEnd)
+    public void StartReloading(float duration, PapierAMusique.Mode mode, Action onEnd = null)
     {
         // Starting a reload clears any lock and replaces a reload that is already running, along
         // with its onEnd.

@@ -1,10 +1,8 @@
-using Optimization;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 
 public class GoodJob:MonoBehaviour

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public interface ILaserScriptable:IMarkEnnemy
+public interface ILaserScriptable:IBulletWeaponScriptableROOT
 {
     int nHit { get; }
     float periode{ get; }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using System.Linq;
-using Ionic.Zip;
 
 /// <summary>
 /// Drives the in-game session: starting, pausing, retrying and leaving levels, and mirroring the
@@ -48,6 +47,7 @@ public class Menu : MonoBehaviour {
             return I_;
         }
     }
+    public static Menu I { get { return Instance; } }
     public Bullets[] ingameBullets;
     public BulletMover[] ingameBulletsMovers;
     public EnnemySp ennemySP;

@@ -2,10 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using telriro.sons;
-using telriro.view;
-using ixtarex.graphs;
-using ixtarex;
 
 /// <summary>
 /// Drives every red badge on the menu from live data each frame, so a badge clears as soon as its

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using PriviRel;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -1045,7 +1044,7 @@ public class Player : MonoBehaviour, FXShooter
 
             void CircleShoot(IBulletWeaponScriptable w, Vector2 center, float angular, ConfigIngame.BulletSpawnerConfig b, int bonusLevel, FXShooter shooter = null)
             {
-                CircleShoot(w, b, index_shoot_repeatition, center, angular, bonusLevel, w.spawn_ennemy != null ? w.spawn_ennemy.ennemy : null, null, shooter);
+                BulletShotData0<WImpl>.CircleShoot(w, b, index_shoot_repeatition, center, angular, bonusLevel, w.spawn_ennemy != null ? w.spawn_ennemy.ennemy : null, null, shooter);
             }
 
             /// <summary>

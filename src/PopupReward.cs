@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using System.Collections.Generic;
-using telriro.sons;
-using telriro.view;
-using ixtarex.graphs;
-using ixtarex;
 using UnityEngine.UI;
 
 /// <summary>

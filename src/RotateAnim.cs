@@ -1,5 +1,4 @@
 using UnityEngine;
-using SeltatoLib;
 
 public class RotateAnim : MonoBehaviour
 {

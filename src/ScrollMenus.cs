@@ -12,7 +12,7 @@ public class ScrollMenus : MonoBehaviour
     public AspectRatioFitter aspRat;
     public RectTransform scrollRect;
 
-    public AdsSprite adsSprite;
+    public PluginProps.AdsSprite adsSprite;
 
     public int nbScreens;
 

@@ -58,6 +58,19 @@ public class SequenceFlat<T> : ISequence<T>
             length = this.length
         };
     }
+    /// <summary>
+    /// Copies the items and the run lengths of any sequence into a flat one.
+    /// </summary>
+    public static SequenceFlat<U> ConvertFrom<U>(DataSequences<U> s)
+    {
+        var items = new U[s.ItemsLength];
+        for (int i = 0; i < items.Length; i++)
+            items[i] = s.getItem(i);
+        return new SequenceFlat<U>(){
+            items = items,
+            length = s.Length
+        };
+    }
     public void ForEach(Action<T> f)
     {
         Array.ForEach(items, f);

@@ -1,4 +1,4 @@
-using RouletteShop;
+using static RouletteShop;
 using UnityEngine;
 using UnityEngine.UI;
 

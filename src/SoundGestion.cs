@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SeltatoLib;
 
 [Serializable]
 public class SoundGestion

@@ -11,7 +11,7 @@ public class TurtleSpikeItem : WeaponItem
     {
         get
         {
-            return _weaponPerTier[Data.GetItemTiers(Data.WeaponType.Actif, index)][0].getItem(0).bulletSprite.color[0];
+            return ((BulletWeaponScriptable)_weaponPerTier[Data.GetItemTiers(Data.WeaponType.Actif, index)][0].getItem(0)).bulletSprite.color[0];
         }
     }
 

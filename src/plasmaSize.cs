@@ -1,4 +1,3 @@
-using ClassicUnityTools;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

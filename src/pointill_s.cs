@@ -167,7 +167,7 @@ public class pointillés : MaskableGraphic {
 		toFill.Clear();
 		Vector2 size = me.rect.size;
 		Vector4 v = GetDrawingDimensions();
-		Vector4 uv = (sprite == null) ? Vector4.zero : Sprites.DataUtility.GetOuterUV(sprite);
+		Vector4 uv = (sprite == null) ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetOuterUV(sprite);
 
 		int n = 0;
 		for (int i = 0; i < (lockAt<roads.Count?lockAt:roads.Count); i++)
@@ -179,7 +179,7 @@ public class pointillés : MaskableGraphic {
 	/// </summary>
 	Vector4 GetDrawingDimensions()
 	{
-		var padding = sprite == null ? Vector4.zero : Sprites.DataUtility.GetPadding(sprite);
+		var padding = sprite == null ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetPadding(sprite);
 		var size = sprite == null ? Vector2.zero : new Vector2(sprite.rect.width, sprite.rect.height);
 		var r = GetPixelAdjustedRect();
 		int spriteW = Mathf.RoundToInt(size.x);

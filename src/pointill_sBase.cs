@@ -75,7 +75,7 @@ public class pointillésBase : MaskableGraphic
 		toFill.Clear();
 		Vector2 size = me.rect.size;
 		Vector4 v = GetDrawingDimensions();
-		Vector4 uv = (s == null) ? Vector4.zero : Sprites.DataUtility.GetOuterUV(s);
+		Vector4 uv = (s == null) ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetOuterUV(s);
 
 		int n = 0;
 		for (int i = 0; i < from.Count; i++)
@@ -83,7 +83,7 @@ public class pointillésBase : MaskableGraphic
 	}
 	Vector4 GetDrawingDimensions()
 	{
-		var padding = s == null ? Vector4.zero : Sprites.DataUtility.GetPadding(s);
+		var padding = s == null ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetPadding(s);
 		var size = s == null ? Vector2.zero : new Vector2(s.rect.width, s.rect.height);
 		var r = GetPixelAdjustedRect();
 		int spriteW = Mathf.RoundToInt(size.x);

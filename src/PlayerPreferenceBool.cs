@@ -1,0 +1,7 @@
+/// <summary>
+/// A stored bool.
+/// </summary>
+public class PlayerPreferenceBool : PlayerPreferenceValue<bool> {
+    public PlayerPreferenceBool(string key, bool val = false) : base(key, val) {
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The stored way the ship follows the finger.
+/// </summary>
+public class PlayerPreferenceEnumMoverDigitMode : PlayerPreferenceValue<PlayerMoverDigit.Mode> {
+    public PlayerPreferenceEnumMoverDigitMode(string key, PlayerMoverDigit.Mode val = default(PlayerMoverDigit.Mode)) : base(key, val) {
+    }
+}

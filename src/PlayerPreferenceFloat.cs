@@ -1,0 +1,7 @@
+/// <summary>
+/// A stored float.
+/// </summary>
+public class PlayerPreferenceFloat : PlayerPreferenceValue<float> {
+    public PlayerPreferenceFloat(string key, float val = 0f) : base(key, val) {
+    }
+}

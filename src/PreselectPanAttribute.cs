@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Editor aid on GameObject fields.
+/// </summary>
+public class PreselectPanAttribute : PropertyAttribute
+{
+}
