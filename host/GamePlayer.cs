@@ -22,6 +22,7 @@ namespace Host {
 		public GamePlayer(string prefsFile, string firstScene = "LevelSelector") {
 			Engine.Reset();
 			PlayerPrefs.FilePath = prefsFile;
+			Cloud.CloudSave.Register(new MyCloudBag(), prefsFile + ".cloud");
 			Scenes.Register();
 			SceneManager.LoadScene(firstScene);
 			Step(2);

@@ -1,22 +1,16 @@
-using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Host {
 	/// <summary>
-	/// The scenes the Unity editor would hold, built as code: the objects, components, field values
-	/// and assets the scripts read, art as blank placeholders, content in its plainest working form.
+	/// The scenes the Unity editor would hold, registered by name and built as code: the objects,
+	/// components, field values and assets the scripts read, art as blank placeholders.
 	/// </summary>
-	public static partial class Scenes {
+	public static class Scenes {
 		public static void Register() {
-			SceneManager.RegisterScene("Loading", BuildLoading);
-			SceneManager.RegisterScene("Home", BuildHome);
-			SceneManager.RegisterScene("LevelSelector", BuildLevelSelector);
-			SceneManager.RegisterScene("InGame", BuildInGame);
+			SceneManager.RegisterScene("Loading", MenuScenes.BuildLoading);
+			SceneManager.RegisterScene("Home", MenuScenes.BuildHome);
+			SceneManager.RegisterScene("LevelSelector", MenuScenes.BuildLevelSelector);
+			SceneManager.RegisterScene("InGame", InGameScene.Build);
 		}
-
-		static void BuildLoading() { }
-		static void BuildHome() { }
-		static void BuildLevelSelector() { }
-		static void BuildInGame() { }
 	}
 }

@@ -100,12 +100,6 @@ namespace UnityEngine
                 if (!mb.m_destroyed && mb.m_enabled && mb.m_go.activeInHierarchy) Messages.Call(mb, "OnApplicationPause", paused);
         }
 
-        /// <summary>Sends OnApplicationQuit to every MonoBehaviour.</summary>
-        public static void ApplicationQuit() {
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
-                if (!mb.m_destroyed) Messages.Send(mb, "OnApplicationQuit");
-        }
-
         /// <summary>Destroys every object (OnDisable/OnDestroy sent), drops pending loads, coroutines and timers, and resets Time and Input.</summary>
         public static void Reset() {
             foreach (GameObject go in s_objects.ToArray())
