@@ -73,7 +73,11 @@ namespace Host {
 
 		/// <summary>A tap: down, up and click, as a finger lifted on the same object.</summary>
 		public void Tap(string path) {
-			GameObject go = Find(path);
+			Tap(Find(path));
+		}
+
+		/// <summary>A tap on one object, for same-named copies the game makes at run time (cards, list items).</summary>
+		public void Tap(GameObject go) {
 			var p = Pointer(go);
 			Input.SetMouse(p.position, true);
 			foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(p);

@@ -282,7 +282,7 @@ public class EmitShootFX : ScriptableObject
 			wantedEmissions+=p.deltatime*repartition.Evaluate(p.time-startTime)*emissionsPerSeconds;
 			for(int i=0; i<emitersGroup.Count; i++){
 				if(wantedEmissions!=emissions[i]){
-					emissions[i]+=(emitersGroup[i].disabled?0f:emitersGroup[i].Emit(p,center,wantedEmissions-emissions[i],color,size));
+					emissions[i]+=(emitersGroup[i].disabled?0f:emitersGroup[i].Emit(p,center,emitersGroup[i].preferedSpeed,color,size,wantedEmissions-emissions[i]));
 				}
 			}
 			// Resumes next frame; any yield value other than a wait instruction acts as one frame.

@@ -3,9 +3,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Animates a card gauge "n/m" (m = cards needed for the next tier). With save the cards are added
-/// to Data first and the gauge counts up from currentCount; without save the caller has already
-/// added them, so currentCount includes them and the gauge counts up to it.
+/// Animates a card gauge "n/m" (m = cards needed for the next tier). With save the cards are still
+/// to be credited (PopupReward credits them when its delay ends), so the gauge counts up from
+/// currentCount; without save the caller has already added them, so currentCount includes them and
+/// the gauge counts up to it.
 /// </summary>
 public class GaugeAnim : MonoBehaviour {
     public float duration = 0.8f;
@@ -23,8 +24,6 @@ public class GaugeAnim : MonoBehaviour {
     /// <summary>extra: seconds to wait before counting, e.g. while a popup opens.</summary>
     public void IncrementGauge(Slider gauge, Text label, Data.WeaponType type, int itemID, int currentCount, int added, bool save, int extra = 0) {
         StopAnim();
-        if (save)
-            Data.AddWeapon(type, itemID, added);
         int from = save ? currentCount : currentCount - added;
         this.gauge = gauge;
         this.label = label;

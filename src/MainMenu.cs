@@ -693,10 +693,12 @@ public class MainMenu : MonoBehaviour
         }
         else if (sc.weaponType == Data.WeaponType.Passif)
         {
-            // Passive cards are neither sorted nor re-sibled here. Slot i is treated as passive id
-            // i.
+            // Passive cards are not sorted by ownership: the pool is put back in id order, so slot i
+            // is passive id i and every card keeps its own id.
+            cards = cards.OrderBy(p => p.itemID).ToList();
             for (int i = 0; i < cards.Count; ++i)
             {
+                cards[i].transform.SetSiblingIndex(i + 1);
                 if (i < Data.nbPassifs)
                 {
                     if (i == Data.I.pref_configPassif[Data.I.pref_currentConfig.val])
@@ -711,7 +713,7 @@ public class MainMenu : MonoBehaviour
                     if (updateList)
                     {
                         cards[i].gameObject.SetActive(true);
-                        cards[i].UpdateState(sc.weaponType, i);
+                        cards[i].UpdateState(sc.weaponType, cards[i].itemID);
                     }
                     cards[i].UpdatePastilleSize();
                 }
@@ -1244,17 +1246,18 @@ public class MainMenu : MonoBehaviour
                 Data.I.pref_quests_CountPassifUpgrade.val++;
                 break;
         }
-        // The icons are rebuilt for the new tier. cards is indexed by item id here, which matches
-        // slot order only while the ship list is unsorted or already in id order.
+        // The icons are rebuilt for the new tier. The pool may be sorted, so its card is found by
+        // item id.
         if (sc.weaponType == Data.WeaponType.Ship && GameLib.I.l_weapons[sc.itemID].tiers.Count > 0)
         {
             sc.weaponIcon.weaponIndex = sc.itemID;
             sc.weaponIcon.tierIndex = Data.GetItemTiers(sc.weaponType, sc.itemID);
             sc.weaponIcon.Reset();
 
-            cards[sc.itemID].weaponStaticIcon.weaponIndex = sc.itemID;
-            cards[sc.itemID].weaponStaticIcon.tierIndex = Data.GetItemTiers(sc.weaponType, sc.itemID);
-            cards[sc.itemID].weaponStaticIcon.Reset();
+            SelectCard card = cards.Find(c => c.itemID == sc.itemID);
+            card.weaponStaticIcon.weaponIndex = sc.itemID;
+            card.weaponStaticIcon.tierIndex = Data.GetItemTiers(sc.weaponType, sc.itemID);
+            card.weaponStaticIcon.Reset();
 
         }
 

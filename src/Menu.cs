@@ -399,17 +399,21 @@ public class Menu : MonoBehaviour {
             p.enabled = true;
         }
         players[0].garage = false;
-        ennemySP.OnLevelLoaded += () => {
-            pan_topUI.SetActive(true);
-			timerBeforeStart.isStartGame =  true;            
-            pan_startPlaying.SetActive(true);
-            SoundLibrary.instance.PlayBeginningAmbiance();
-            SoundLibrary.instance.PlayInGameSound("ShipArriving");            
-        };       
+        ennemySP.OnLevelLoaded -= LevelLoaded;
+        ennemySP.OnLevelLoaded += LevelLoaded;
         ennemySP.enabled = true;
         // Reapplies the saved HUD side, because lives width and panel animations are set here.
         ChangeUISide(Data.I.pref_uiMode.val);
         backInGame.gameObject.SetActive (false);
+    }
+
+    void LevelLoaded()
+    {
+        pan_topUI.SetActive(true);
+        timerBeforeStart.isStartGame = true;
+        pan_startPlaying.SetActive(true);
+        SoundLibrary.instance.PlayBeginningAmbiance();
+        SoundLibrary.instance.PlayInGameSound("ShipArriving");
     }
 
     /// <summary>

@@ -108,13 +108,13 @@ public class Player : MonoBehaviour, FXShooter
             ConfigIngame.I.particules_hitbox.transform.SetParent(Current__.transform);
             ConfigIngame.I.particules_hitbox.transform.localScale = Vector3.one;
             rect = ConfigIngame.I.particules_hitbox.GetComponent<RectTransform>();
-            ConfigIngame.I.particules_shoot.Reset();
+            ConfigIngame.I.particules_hitbox.Reset();
             rect.offsetMax = rect.offsetMin = Vector3.zero;
 
             ConfigIngame.I.particules_impactLaser.transform.SetParent(Current__.transform);
             ConfigIngame.I.particules_impactLaser.transform.localScale = Vector3.one;
             rect = ConfigIngame.I.particules_impactLaser.GetComponent<RectTransform>();
-            ConfigIngame.I.particules_shoot.Reset();
+            ConfigIngame.I.particules_impactLaser.Reset();
             rect.offsetMax = rect.offsetMin = Vector3.zero;
         }
     }
@@ -1055,7 +1055,7 @@ public class Player : MonoBehaviour, FXShooter
             void AfterShoot()
             {
                 global_index_shoot_repeatition++;
-                if (Sequences.Step(seq, global_index_shoot_repeatition) == global_index_shoot_repeatition)
+                if (Sequences.Step(seq, global_index_shoot_repeatition) == global_index_shoot_repeatition % Sequences.count(seq))
                 {
                     index_shoot_repeatition = 0;
                 }

@@ -100,7 +100,8 @@ public class PopupReward : MonoBehaviour
 			return;
 		}
 
-		// Display type
+		// Display type (shown again here, since the simple display of a weapon card hides it)
+		txt_giftType.gameObject.SetActive (true);
 		if (itemConfig.itemType == RouletteShop.ItemType.Ship) {
 			txt_giftType.text = TextManager.translate ["res_main_weapon"];
 		} else if (itemConfig.itemType == RouletteShop.ItemType.ActivWeapon) {

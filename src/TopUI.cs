@@ -122,6 +122,7 @@ public class TopUI : MonoBehaviour {
 			Data.I.pref_playerExp.onchange -= Update_XpGauge;
 			Data.I.pref_crystals.onchange -= CrystalValueChanged;
 		}
+		btn_buyCoinsWithCrystals.OnClickDisabled.RemoveListener(NotEnoughCrystals);
 
 		if (AndroidPlugin.Core.IsAmazon()) return ;
 		if (PluginScript.Instance) {
