@@ -49,6 +49,8 @@ namespace Host {
 		public static BulletWeaponMultiSeq[] BombMissileWeapons { get; private set; }
 		/// <summary>A small burst, for the EmitParticles fields (items' _particles, explosions).</summary>
 		public static EmitParticles Burst { get; private set; }
+		/// <summary>For RandomParticle._particles: the boss explosions "BossInsectoid", "BossAsteroid", "BossLaser".</summary>
+		public static RandomParticleInfo[] BossParticles { get; private set; }
 
 		public static string LevelPath(int i) { return "Levels/level" + i; }
 		public static string SoundPath(string name) { return "Sounds/" + name; }
@@ -59,6 +61,7 @@ namespace Host {
 			BuildBonuses();
 			BuildItemWeapons();
 			Burst = MakeBurst();
+			BossParticles = new[] { BossBlast("BossInsectoid"), BossBlast("BossAsteroid"), BossBlast("BossLaser") };
 			BuildGameLib();
 			BuildSpritesLib();
 			BuildSoundLibrary();
@@ -243,6 +246,20 @@ namespace Host {
 			return e;
 		}
 
+		/// <summary>Two bursts of Burst around the boss, over 1.5 s.</summary>
+		static RandomParticleInfo BossBlast(string name) {
+			RandomParticleInfo r = Asset<RandomParticleInfo>(name);
+			r.name = name;
+			r.duration = 1.5f;
+			r.bursts = new RandomParticleInfo.Burst[2];
+			for (int i = 0; i < 2; i++) {
+				r.bursts[i] = new RandomParticleInfo.Burst {
+					particles = Burst, minCount = 3, maxCount = 5, minMaxScale = new Vector2(0.5f, 1f), minMaxSpeed = new Vector2(1f, 2f),
+					radiusRatio = 0.5f, time = i * 0.5f, globalScale = AnimationCurve.Linear(0, 1, 1, 1) };
+			}
+			return r;
+		}
+
 		// ---------------------------------------------------------------- ships
 
 		/// <summary>
@@ -296,7 +313,7 @@ namespace Host {
 		static GameObject LaserPrefab(GameObject prefabs, int tier) {
 			GameObject go = SceneKit.Ui("Laser" + tier, prefabs.transform, typeof(plasmaSize));
 			plasmaSize ps = go.GetComponent<plasmaSize>();
-			ps.damage = 20 + 10 * tier;
+			ps.damage = 80 + 20 * tier;
 			ps.me = (RectTransform)go.transform;
 			ps.laserHolder = ps.me;
 			ps.pL = SceneKit.Ui<plasmaLine>("pL", go.transform);
@@ -346,11 +363,12 @@ namespace Host {
 			c.fighter.sub_ennemy = RockPair(c.rock);
 
 			c.turret = Ennemy("Turret", 2, 30, 15, EnnemyParam.EnnemyType.Base);
+			c.turret.count_killed = false; // parts go with the boss
 			c.turret.WeaponsDifficulty = perDifficulty;
 
 			// Boss: side fans, then a two-beam laser (aimed wide of the centre), then an animation switch.
 			c.boss = Ennemy("Boss", 3, 600, 500, EnnemyParam.EnnemyType.BossInsectoid);
-			BulletWeaponScriptable sideFan = Shot("BossSideFan", E, EnnemyShotSprites, 1, 2, 1.6f, 0.35f, 1, TU.Blanche);
+			BulletWeaponScriptable sideFan = Shot("BossSideFan", E, EnnemyShotSprites, 1, 2, 2f, 0.35f, 1, TU.Blanche);
 			LaserScriptable laser = Asset<LaserScriptable>("BossLaser");
 			laser.deltaTime = TU.Ronde;
 			laser.spawns = new Vector2[] { new Vector2(-0.05f, 0), new Vector2(0.05f, 0) };
@@ -366,7 +384,7 @@ namespace Host {
 			c.boss.Weapons = Weapon("BossGuns", Seq(new BulletWeaponScriptableROOT[] { sideFan, laser, roar }, 3, 1, 1));
 			var parts = new EnnemyParam.SubPart[2];
 			for (int i = 0; i < 2; i++) {
-				parts[i] = new EnnemyParam.SubPart { p = c.turret, angular = i == 0 ? 0f : Mathf.PI, rayon = 0.14f, munitions = 1000, waitShot = 4 };
+				parts[i] = new EnnemyParam.SubPart { p = c.turret, angular = i == 0 ? 0f : Mathf.PI, rayon = 0.6f, munitions = 1000, waitShot = 4 };
 			}
 			c.boss.parts = parts;
 

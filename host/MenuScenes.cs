@@ -54,6 +54,7 @@ namespace Host {
 			// Prefabs: kept apart, never run; Instantiate gives live copies.
 			GameObject prefabs = SceneKit.Root("Prefabs");
 			SelectCard cardPrefab = Card(prefabs.transform, "prefab_card");
+			cardPrefab.advBtn.onClick.AddListener(cardPrefab.OnClick_ShipSelector);
 			SceneKit.Fill(cardPrefab.gameObject);
 			ShopItem shopItemPrefab = ShopItemView(prefabs.transform, "prefab_shopItem", cardPrefab);
 			SceneKit.Fill(shopItemPrefab.gameObject);
@@ -89,6 +90,7 @@ namespace Host {
 			mm.pan_mainUI = mainUI;
 			Btn(mainUI.transform, "btn_Home", mm.BackToHome);
 			Btn(mainUI.transform, "btn_Quit", mm.ShowQuit);
+			Btn(mainUI.transform, "btn_BackToConfig", mm.MainMenu_BackToConfig);
 
 			// Strip of pages, scrolled by the bottom slider.
 			GameObject slide = SceneKit.Ui("SlideMenus", mmT);

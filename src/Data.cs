@@ -28,7 +28,9 @@ public class Data : MonoBehaviour {
 
     // Ship 3 is the laser ship. Actives are in GlobalWeapons' item order: Molotov, EMP, MegaBomb,
     // MonoLaser, BulletRain, TurtleSpike, BombMissile.
-    public const int nbShips = 4;
+    // At least nbActifs and nbPassifs: MainMenu.Init_ShipSelectorGrid sizes its card pool by the
+    // largest count and treats every card as a ship (GAPS §11).
+    public const int nbShips = 7;
     public const int nbActifs = 7;
     public const int nbPassifs = 3;
     public const int nbAvatars = 6;
@@ -47,7 +49,7 @@ public class Data : MonoBehaviour {
     public const int maxTransfoItem = 2;
     public const int XpPerPlayerLevel = 500;
 
-    static readonly int[] shipRarity = { 0, 0, 1, 2 };
+    static readonly int[] shipRarity = { 0, 0, 1, 2, 0, 1, 2 };
     static readonly int[] passifRarity = { 0, 1, 2 };
     static readonly string[] passifNames = { "Probe", "Drone", "Satellite" };
 

@@ -102,8 +102,11 @@ namespace UnityEngine
 
         /// <summary>Destroys every object (OnDisable/OnDestroy sent), drops pending loads, coroutines and timers, and resets Time and Input.</summary>
         public static void Reset() {
-            foreach (GameObject go in s_objects.ToArray())
-                if (!go.m_destroyed && go.m_transform.m_parent == null) DestroyNow(go);
+            // Objects that OnDisable/OnDestroy make during the teardown (a lazy singleton asked for
+            // again) go too, else they would live on unregistered.
+            for (int pass = 0; pass < 8 && s_objects.Exists(g => !g.m_destroyed && g.m_transform.m_parent == null); pass++)
+                foreach (GameObject go in s_objects.ToArray())
+                    if (!go.m_destroyed && go.m_transform.m_parent == null) DestroyNow(go);
             foreach (ScriptableObject so in s_scriptables.ToArray()) DestroyNow(so);
             s_objects.Clear();
             s_behaviours.Clear();

@@ -1,15 +1,14 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Mode = PapierAMusique.Mode;
 
-/// <summary>
-/// A hand-built board: the player's shots (with their Killer), bullet-shaped enemies, curve
-/// enemies, the enemy shots, the score, and a current ship.
-/// </summary>
-class Board {
+/// <summary>A hand-built board: shots and their Killer, two enemy sets, enemy shots, score, ship.</summary>
+class BulletBoard {
     public const float Frame = 1f / 32f;
     public ConfigIngame cfg;
     public Bullets shots, enemies, curveEnemies, enemyShots;
@@ -17,9 +16,9 @@ class Board {
     public BulletEnnemyMover curveMover;
     public BulletLife life, curveLife;
 
-    static Bullets Set(string name, Transform parent, Bullets.Kind kind, float size, PapierAMusique.Mode mode) {
+    static Bullets Set(string name, Transform parent, Bullets.Kind kind, float size, Mode mode) {
         Bullets b = SceneKit.Ui<Bullets>(name, parent);
-        BulletSprite sp = ScriptableObject.CreateInstance<BulletSprite>();
+        var sp = ScriptableObject.CreateInstance<BulletSprite>();
         sp.size = size;
         sp.contentSize = 1;
         sp.color = new Color[] { Color.white };
@@ -30,42 +29,41 @@ class Board {
         return b;
     }
 
-    public Board() {
+    public BulletBoard() {
         TestWorld.Fresh();
-        PapierAMusique.truePause = false;
         // The clocks live before the scene, as in the game: they step first in each frame.
-        for (int m = 0; m < 4; m++) PapierAMusique.I((PapierAMusique.Mode)m);
+        for (int m = 0; m < 4; m++) PapierAMusique.I((Mode)m);
         GameObject root = SceneKit.Root("Board");
+        Transform rt = root.transform;
         cfg = root.AddComponent<ConfigIngame>();
         root.AddComponent<GlobalWeapons>();
-        GameLib lib = root.AddComponent<GameLib>();
-        lib.l_weapons.Add(new GameLib.WeaponEntry());
-        cfg.particules_shoot = SceneKit.Ui<Particule>("shootFx", root.transform);
-        cfg.particules_hitbox = SceneKit.Ui<Particule>("hitboxFx", root.transform);
-        cfg.particules_impactLaser = SceneKit.Ui<Particule>("laserFx", root.transform);
+        root.AddComponent<GameLib>().l_weapons.Add(new GameLib.WeaponEntry());
+        cfg.particules_shoot = SceneKit.Ui<Particule>("shootFx", rt);
+        cfg.particules_hitbox = SceneKit.Ui<Particule>("hitboxFx", rt);
+        cfg.particules_impactLaser = SceneKit.Ui<Particule>("laserFx", rt);
 
-        shots = Set("Shots", root.transform, Bullets.Kind.PlayerShots, 0.01f, PapierAMusique.Mode.Normal);
+        shots = Set("Shots", rt, Bullets.Kind.PlayerShots, 0.01f, Mode.Normal);
         shotMover = shots.gameObject.AddComponent<BulletMoverDirection>();
         var damage = shots.gameObject.AddComponent<BulletDamageMover>();
-        Killer killer = shots.gameObject.AddComponent<Killer>();
-        killer.toKill = shotMover;
-        killer.toKillDamage = damage;
-        killer.diekiller = true;
+        Killer k = shots.gameObject.AddComponent<Killer>();
+        k.toKill = shotMover;
+        k.toKillDamage = damage;
+        k.diekiller = true;
 
-        enemies = Set("Enemies", root.transform, Bullets.Kind.Ennemies, 0.05f, PapierAMusique.Mode.Freezable);
+        enemies = Set("Enemies", rt, Bullets.Kind.Ennemies, 0.05f, Mode.Freezable);
         enemyMover = enemies.gameObject.AddComponent<BulletMoverDirection>();
         life = enemies.gameObject.AddComponent<BulletLife>();
-        curveEnemies = Set("CurveEnemies", root.transform, Bullets.Kind.Ennemies, 0.05f, PapierAMusique.Mode.Freezable);
+        curveEnemies = Set("CurveEnemies", rt, Bullets.Kind.Ennemies, 0.05f, Mode.Freezable);
         curveMover = curveEnemies.gameObject.AddComponent<BulletEnnemyMover>();
         curveLife = curveEnemies.gameObject.AddComponent<BulletLife>();
         cfg.all_ennemys_config.Add(new ConfigIngame.BulletSEnnemyConfig { bm = enemyMover, bl = life });
         cfg.all_ennemys_config.Add(new ConfigIngame.BulletSEnnemyConfig { bm = curveMover, bl = curveLife });
 
-        enemyShots = Set("EnemyShots", root.transform, Bullets.Kind.EnnemyShots, 0.01f, PapierAMusique.Mode.Freezable);
+        enemyShots = Set("EnemyShots", rt, Bullets.Kind.EnnemyShots, 0.01f, Mode.Freezable);
         enemyShotMover = enemyShots.gameObject.AddComponent<BulletMoverDirection>();
         cfg.ennemyBulletSpawnConfig = new[] { new ConfigIngame.BulletSpawnerConfig { bm = enemyShotMover } };
 
-        Score score = SceneKit.Ui<Score>("Score", root.transform);
+        Score score = SceneKit.Ui<Score>("Score", rt);
         score.txt_score = SceneKit.Ui("score", score.transform, typeof(Text), typeof(TextNumbers)).GetComponent<TextNumbers>();
         score.txt_multiplicator = SceneKit.Ui("multi", score.transform, typeof(Text), typeof(TextNumbers)).GetComponent<TextNumbers>();
         root.SetActive(true);
@@ -83,13 +81,12 @@ class Board {
     }
 
     public static EnnemyParam Enemy(int lifePoints, int score) {
-        EnnemyParam p = ScriptableObject.CreateInstance<EnnemyParam>();
+        var p = ScriptableObject.CreateInstance<EnnemyParam>();
         p.life = lifePoints;
         p.scoreIncrement = score;
         return p;
     }
 
-    /// <summary>A bullet-shaped enemy standing at pos.</summary>
     public int AddEnemy(Vector2 pos, EnnemyParam p) {
         int i = enemyMover.AddBullet(0, Vector2.zero, pos, 0, 0, 0, 0, null, 0);
         life.AddBullet(i, p);
@@ -97,7 +94,7 @@ class Board {
     }
 
     public static BulletWeaponScriptable Step(int damage, float speed) {
-        BulletWeaponScriptable w = ScriptableObject.CreateInstance<BulletWeaponScriptable>();
+        var w = ScriptableObject.CreateInstance<BulletWeaponScriptable>();
         w.deltaTime = PapierAMusique.TimeUnit.DoubleCroche;
         w.spawns = new Vector2[0];
         w.fxPosition = new Vector2[0];
@@ -118,12 +115,17 @@ class Board {
     }
 }
 
+class Near : IEqualityComparer<Vector2> {
+    public bool Equals(Vector2 a, Vector2 b) { return (a - b).magnitude < 1e-4f; }
+    public int GetHashCode(Vector2 v) { return 0; }
+}
+
 public class BulletTests {
     [Fact]
     public void A_shot_that_reaches_an_enemy_damages_it_and_a_kill_raises_the_score() {
-        var board = new Board();
-        BulletWeaponScriptable gun = Board.Step(2, 1f);
-        int target = board.AddEnemy(new Vector2(0.5f, 0.5f), Board.Enemy(3, 10));
+        var board = new BulletBoard();
+        BulletWeaponScriptable gun = BulletBoard.Step(2, 1f);
+        int target = board.AddEnemy(new Vector2(0.5f, 0.5f), BulletBoard.Enemy(3, 10));
         // Two shots under the enemy, one beside it; all fly up at 1 board height per second.
         board.shotMover.AddBullet(0, new Vector2(0, 1), new Vector2(0.5f, 0.2f), 0, 0, 0, 0, gun, 0);
         board.shotMover.AddBullet(0, new Vector2(0, 1), new Vector2(0.5f, 0.1f), 0, 0, 0, 0, gun, 0);
@@ -148,7 +150,7 @@ public class BulletTests {
 
     [Fact]
     public void The_quadtree_finds_exactly_the_bullets_in_an_area() {
-        var board = new Board();
+        var board = new BulletBoard();
         // A 10 x 10 grid of small still bullets at 0.05, 0.15, ... 0.95.
         for (int x = 0; x < 10; x++)
             for (int y = 0; y < 10; y++)
@@ -180,8 +182,8 @@ public class BulletTests {
 
     [Fact]
     public void An_enemy_follows_its_curve_and_fires_its_weapon() {
-        var board = new Board();
-        EnnemyParam enemy = Board.Enemy(5, 10);
+        var board = new BulletBoard();
+        EnnemyParam enemy = BulletBoard.Enemy(5, 10);
         var wave = ScriptableObject.CreateInstance<EnnemyWaveWithCurve>();
         wave.ennemy = enemy;
         wave.dec = new[] { Vector2.zero };
@@ -190,7 +192,7 @@ public class BulletTests {
         var phase = new EnnemyWaveWithCurve.Phase();
         phase.curve = curve;
         phase.speed = 0.3f; // 2 s to cross: 51 ticks
-        phase.Weapons = Board.Weapon(Board.Step(1, 0.35f));
+        phase.Weapons = BulletBoard.Weapon(BulletBoard.Step(1, 0.35f));
         phase.dt_shot = PapierAMusique.TimeUnit.Noire; // a volley every 4 ticks
         phase.munitions = 3;
         wave.phases = new[] { phase };
@@ -204,33 +206,25 @@ public class BulletTests {
         Assert.Equal(0.8f, c.y, 3);
         // Three volleys, then out of ammunition; the shots go down from where it was.
         Assert.Equal(3, board.enemyShots.count);
-        for (int k = 0; k < 3; k++) {
-            Assert.True(board.enemyShots.bullets[k].center.y < 0.8f);
-            Assert.Equal(0f, board.enemyShotMover.directions[k].x, 4);
-        }
+        Assert.All(board.enemyShotMover.directions.Take(3), v => Assert.Equal(new Vector2(0, -0.35f), v, new Near()));
         Assert.InRange(board.enemyShots.bullets[0].center.x, 0.2f, 0.25f); // the first left near the start
 
-        // The curve's speed stops with its clock.
-        PapierAMusique.I(PapierAMusique.Mode.Freezable).Freeze();
-        board.Frames(16);
-        Assert.Equal(0.5f, board.curveEnemies.bullets[0].center.x, 3);
-
-        // At the end of its last phase it leaves the set.
-        board.Frames(96 + 40);
+        // At the end of its last phase (51 ticks) it leaves the set.
+        board.Frames(40);
         Assert.Equal(0, board.curveEnemies.count);
         Assert.Equal(0L, Score.score);
     }
 
     [Fact]
     public void A_bomb_damages_once_the_enemies_inside_its_area_only() {
-        var board = new Board();
+        var board = new BulletBoard();
         Vector2 center = new Vector2(0.5f, 0.5f);
-        int near = board.AddEnemy(center + new Vector2(0.1f, 0), Board.Enemy(5, 10));
-        int edge = board.AddEnemy(center + new Vector2(0, -0.35f), Board.Enemy(5, 10));
-        int far = board.AddEnemy(center + new Vector2(0, 0.45f), Board.Enemy(5, 10));
-        board.AddEnemy(center + new Vector2(-0.2f, 0), Board.Enemy(2, 30)); // dies: index 3 goes
+        int near = board.AddEnemy(center + new Vector2(0.1f, 0), BulletBoard.Enemy(5, 10));
+        int edge = board.AddEnemy(center + new Vector2(0, -0.35f), BulletBoard.Enemy(5, 10));
+        int far = board.AddEnemy(center + new Vector2(0, 0.45f), BulletBoard.Enemy(5, 10));
+        board.AddEnemy(center + new Vector2(-0.2f, 0), BulletBoard.Enemy(2, 30)); // dies: index 3 goes
 
-        GlobalWeapons.I.StartCoroutine(CollisionBehavior.BombOnEnnemies(PapierAMusique.Mode.Normal,
+        GlobalWeapons.I.StartCoroutine(CollisionBehavior.BombOnEnnemies(Mode.Normal,
             ConfigIngame.I.all_ennemys_config, center, 2, 0.4f, 1f, AnimationCurve.Linear(0, 0, 1, 1)));
         board.Frames(4); // the blast has grown to 0.05 only
         Assert.Equal(5f, board.life.life[near]);

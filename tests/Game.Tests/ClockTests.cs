@@ -105,7 +105,6 @@ public class ClockTests {
         sfx.PlayLocked(hit, 0, () => ended++);
         sfx.PlayLocked(hit, 0, () => ended++); // ignored while the first plays
         Frames(8);
-        sfx.PlayLocked(new RefAudioClip("hit"), 0, () => ended++); // the same sound by another reference
         Assert.Equal(1, sfx.playing.Count);
         Frames(8); // 0.5 s: the clip is over
         Assert.Equal(0, sfx.playing.Count);

@@ -2,38 +2,334 @@ using System;
 using System.IO;
 using Host;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>The InGame scene's jobs, played through GamePlayer as a player would.</summary>
 public class InGameTests {
-	readonly ITestOutputHelper output;
-	public InGameTests(ITestOutputHelper output) { this.output = output; }
+	const string Menu_ = "Canvas/Menu/";
+	const string Hold = Menu_ + "StartPlaying";
+	const string Hud = Menu_ + "Game/";
 
-	const string Start = "Canvas/Menu/StartPlaying";
+	/// <summary>
+	/// A level started straight in InGame (world 0, level 0, Normal). setup runs on the saved data
+	/// first; levelInfo is set as LevelSelector.FIGHT sets it.
+	/// </summary>
+	static GamePlayer Play(Action<Data> setup = null) {
+		AppDomain.CurrentDomain.FirstChanceException += (o, e) => { if (!(e.Exception is System.IO.IOException) && !(e.Exception is System.Reflection.TargetInvocationException)) Console.Error.WriteLine("FIRST " + e.Exception); };
+		string prefs = Path.GetTempFileName();
+		if (setup != null) {
+			Engine.Reset();
+			PlayerPrefs.FilePath = prefs;
+			setup(Data.I);
+			PlayerPrefs.Save();
+		}
+		var g = new GamePlayer(prefs, "InGame");
+		LevelSelector.SetLevelTrack();
+		return g;
+	}
 
-	static GamePlayer Play() {
-		return new GamePlayer(Path.GetTempFileName(), "InGame");
+	/// <summary>Holds the start area through "READY?" and "GO".</summary>
+	static void Go(GamePlayer g) {
+		g.Wait(1f); // the ship arrives
+		g.Press(Hold);
+		g.Wait(2f);
+	}
+
+	static string Text(GamePlayer g, string path) { return g.Get<Text>(path).text; }
+	static bool Shown(GamePlayer g, string path) { return g.Find(path).activeInHierarchy; }
+
+	/// <summary>An enemy shot lands on the current ship.</summary>
+	static void ShotOnShip(GamePlayer g) {
+		ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemyShots].bm.AddBullet(0, new Vector2(0, -0.3f), Player.Current.center01, 0, 0, 0, 0, null, 0);
+		g.Step(2);
+	}
+
+	/// <summary>Shot down: after the explosion the next ship arrives and waits for a touch.</summary>
+	static void LoseShip(GamePlayer g) {
+		ShotOnShip(g);
+		g.Wait(3f);
+		if (Shown(g, Menu_ + "GameOver/PreGameOver") || Shown(g, Menu_ + "GameOver/GameOverPanel")) return;
+		g.Release("Canvas/Board");
+		g.Drag(540, 700); // the touch that brings the new ship in
+		g.Wait(0.5f);
 	}
 
 	[Fact]
-	public void Explore() {
-		AppDomain.CurrentDomain.FirstChanceException += (o, e) => { if (!(e.Exception is System.IO.IOException) && !(e.Exception is System.Reflection.TargetInvocationException)) Console.Error.WriteLine("FIRST " + e.Exception); };
+	public void LevelLoadsAndHoldToStartCountsDown() {
 		var g = Play();
-		g.Wait(1);
-		g.Press(Start);
-		g.Wait(2f);
-		var cfg = ConfigIngame.I;
-		for (int t = 0; t < 40; t++) {
-			g.Wait(1f);
-			output.WriteLine(t + " ship " + Player.Current.name + " " + Player.Current.center01 + " shots " + cfg.playersBulletMover[0].bullets.count
-				+ " en " + cfg.all_ennemys_config[0].bm.bullets.count + "/" + cfg.all_ennemys_config[1].bm.bullets.count + "/" + cfg.all_ennemys_config[2].bm.bullets.count
-				+ " eshots " + cfg.ennemyBulletSpawnConfig[0].bm.bullets.count + " bonus " + cfg.bonusMover.bullets.count + " score " + Score.score
-				+ " killed " + PlayerStats.stats.killed + "/" + PlayerStats.stats.countEnnemySpawned + " death " + PlayerStats.stats.death + " prog " + Menu.I.ennemySP.progress
-				+ " ended " + ConfigIngame.levelEnded + " gj " + Menu.I.goodJob.activeSelf + " go " + Menu.I.gameover.pan_GO.activeSelf + "/" + Menu.I.gameover.pan_preGO.activeSelf
-				+ " powerup " + PlayerStats.stats.powerup + " molo " + GlobalWeapons.I.MolotovItem.ammo);
-			if (Menu.I.goodJob.activeSelf) break;
+		Assert.True(Shown(g, Hold));
+		Assert.False(Shown(g, Hud.TrimEnd('/')));
+
+		g.Press(Hold);
+		g.Wait(0.3f);
+		Assert.Equal("READY?", Text(g, Hold + "/TextEvent/txt_textEvent"));
+		g.Release(Hold);
+		Assert.False(Shown(g, Hold + "/TextEvent"));
+		Assert.False(Menu.I.timerBeforeStart.canPlay);
+		float stopped = PapierAMusique.I(PapierAMusique.Mode.Normal).time;
+		g.Wait(1f);
+		Assert.Equal(stopped, PapierAMusique.I(PapierAMusique.Mode.Normal).time);
+
+		g.Press(Hold);
+		g.Wait(1.1f);
+		Assert.Equal("GOOOOO!", Text(g, Hold + "/TextEvent/txt_textEvent"));
+		g.Wait(1f);
+		Assert.True(Menu.I.timerBeforeStart.canPlay);
+		Assert.False(Shown(g, Hold));
+		Assert.True(Shown(g, Hud + "TopBar/UIPause/btn_Pause"));
+		Assert.True(PapierAMusique.I(PapierAMusique.Mode.Normal).time > stopped + 0.5f);
+	}
+
+	[Fact]
+	public void ShipFollowsTheFingerAndFiresOnTheBeat() {
+		var g = Play();
+		Go(g);
+		Vector2 before = Player.Current.center01;
+		g.Drag(540 + 216, 960 - 192);
+		g.Wait(0.2f);
+		Vector2 after = Player.Current.center01;
+		Assert.Equal(before.x + 0.2f, after.x, 2);
+		Assert.Equal(before.y - 0.1f, after.y, 2);
+
+		Bullets shots = ConfigIngame.I.playersBulletMover[0].bullets;
+		Assert.True(shots.count > 0);
+		Assert.True(shots.bullets[0].center.y > after.y);
+		var clock = PapierAMusique.I(PapierAMusique.Mode.Normal);
+		clock.paused = true;
+		g.Wait(1f);
+		int held = shots.count;
+		g.Wait(0.5f);
+		Assert.Equal(held, shots.count);
+	}
+
+	[Fact]
+	public void WavesSpawnShootDieAndDropBonusesTheShipCollects() {
+		var g = Play(d => d.pref_movingMode.val = PlayerMoverDigit.Mode.Absolute);
+		Go(g);
+		int ammo = GlobalWeapons.I.MolotovItem.ammo;
+		bool shotAt = false, collected = false;
+		for (int t = 0; t < 600 && !(collected && shotAt); t++) {
+			g.Step();
+			shotAt |= ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemyShots].bm.bullets.count > 0;
+			Bullets bonus = ConfigIngame.I.bonusMover.bullets;
+			if (bonus.count > 0 && !collected) {
+				// the finger takes the ship under the falling bonus
+				Vector2 b = bonus.bullets[0].center;
+				g.Drag(b.x * Screen.width, (b.y - 0.02f) * Screen.height);
+				g.Step(2);
+				collected = PlayerStats.stats.powerup > 0 || PlayerStats.stats.collected_gift > 0 || GlobalWeapons.I.MolotovItem.ammo > ammo;
+				if (collected) g.Drag(Screen.width / 2, Screen.height * 0.2f); // back out of the enemies' way
+			}
 		}
-		output.WriteLine(g.Show());
+		Assert.True(PlayerStats.stats.countEnnemySpawned > 0);
+		Assert.True(PlayerStats.stats.killed > 0);
+		Assert.True(shotAt);
+		Assert.True(collected);
+		Assert.True(Score.score > 0);
+		Assert.Equal(Score.score.ToString(), Text(g, Hud + "TopBar/UIScore/txt_score"));
+	}
+
+	[Fact]
+	public void ScoreCombosRaiseTheMultiplier() {
+		var g = Play();
+		Go(g);
+		Score.I.ResetScore();
+		Score.I.AddScore(10);
+		Score.I.AddScore(10);
+		Score.I.AddScore(10);
+		Assert.Equal(10 + 10 + 20, Score.score); // the multiplier rises after each quick hit
+		Assert.Equal("3", Text(g, Hud + "TopBar/UIScore/txt_multiplicator"));
+		ShotOnShip(g); // a lost ship drops the combo
+		Assert.Equal("1", Text(g, Hud + "TopBar/UIScore/txt_multiplicator"));
+	}
+
+	[Fact]
+	public void ActiveItemIsUsedFromItsButton() {
+		foreach (int item in new[] { 0, 2 }) { // Molotov (owned at start), MegaBomb
+			var g = Play(d => { d.pref_configActif[0] = item; d.pref_tiersActif[item] = 0; });
+			Go(g);
+			string button = Hud + "WeaponsBar/btn_" + InGameScene.ItemNames[item];
+			Assert.True(Shown(g, button));
+			Assert.Equal("3", Text(g, button + "/txt_ammo"));
+			g.Tap(button);
+			Assert.Equal("2", Text(g, button + "/txt_ammo"));
+			Assert.Equal(1, PlayerStats.stats.activeWeaponsUsed);
+			Assert.Equal(1, Data.I.pref_quests_activeWeaponsKind[item]);
+			Assert.True(g.Get<Image>(button + "/Reload").fillAmount > 0);
+			g.Tap(button); // reloading: refused
+			Assert.Equal("2", Text(g, button + "/txt_ammo"));
+			g.Wait(1f);
+			g.Tap(button);
+			Assert.Equal("1", Text(g, button + "/txt_ammo"));
+		}
+	}
+
+	[Fact]
+	public void SwitchShipHandsControlToTheNextShip() {
+		var g = Play();
+		Go(g);
+		Assert.Equal("Ship0", Player.Current.name);
+		g.Tap(Hud + "WeaponsBar/btn_SwitchShip");
+		Assert.Equal("Ship1", Player.Current.name);
+		Assert.False(Shown(g, "Canvas/Board/Players/Ship0"));
+		Assert.True(Shown(g, "Canvas/Board/Players/Ship1"));
+		int shots = ConfigIngame.I.playersBulletMover[0].bullets.count;
+		g.Wait(0.5f);
+		Assert.True(ConfigIngame.I.playersBulletMover[0].bullets.count > 0);
+	}
+
+	[Fact]
+	public void DeathBringsTheNextShipThenGameOverWithContinueByVideo() {
+		var g = Play();
+		Go(g);
+		LoseShip(g);
+		Assert.Equal("Ship1", Player.Current.name);
+		Assert.Equal(1, PlayerStats.stats.death);
+		Assert.NotEqual(Color.white, g.Get<Image>(Hud + "UILifes/Life0").color);
+		Assert.False(PapierAMusique.I(PapierAMusique.Mode.Normal).paused);
+		LoseShip(g);
+		LoseShip(g);
+		Assert.True(Shown(g, Menu_ + "GameOver/PreGameOver"));
+
+		g.Tap(Menu_ + "GameOver/PreGameOver/btn_Continue");
+		Assert.False(Shown(g, Menu_ + "GameOver/PreGameOver"));
+		Assert.True(PlayerLifes.UsedExtraLife);
+		Assert.False(Player.Current.dead);
+		Assert.Equal(Color.white, g.Get<Image>(Hud + "UILifes/Life0").color);
+		Assert.True(Shown(g, Hold));
+		g.Press(Hold); // after the offer the start is immediate
+		g.Step(2);
+		Assert.True(Menu.I.timerBeforeStart.canPlay);
+
+		// a second game over offers no continue
+		LoseShip(g);
+		Assert.True(Shown(g, Menu_ + "GameOver/GameOverPanel"));
+		Assert.False(Shown(g, Menu_ + "GameOver/PreGameOver"));
+	}
+
+	[Fact]
+	public void GameOverRetryRestartsAndHomeGoesToTheLevelSelector() {
+		var g = Play();
+		Go(g);
+		LoseShip(g);
+		LoseShip(g);
+		LoseShip(g);
+		g.Wait(6f); // the continue offer runs out
+		Assert.True(Shown(g, Menu_ + "GameOver/GameOverPanel"));
+		Assert.EndsWith("%", Text(g, Menu_ + "GameOver/GameOverPanel/Progress/txt_progress"));
+
+		g.Tap(Menu_ + "GameOver/GameOverPanel/btn_Retry");
+		g.Step(2);
+		Assert.False(Shown(g, Menu_ + "GameOver/GameOverPanel"));
+		Assert.True(Shown(g, Hold));
+		Assert.Equal(0, Score.score);
+		Assert.Equal("Ship0", Player.Current.name);
+		Assert.False(Player.Current.dead);
+
+		Go(g);
+		LoseShip(g);
+		LoseShip(g);
+		LoseShip(g);
+		g.Wait(6f);
+		g.Tap(Menu_ + "GameOver/GameOverPanel/btn_Home");
+		Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+		Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.comeFrom);
+		Assert.True(LoadingScreen.loadShipConfig); // back to the ship config
+		g.Wait(2f);
+		Assert.Equal("LevelSelector", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void LevelEndShowsGoodJobAndSavesRewardsMissionsMedalAndBestScore() {
+		var g = Play();
+		Go(g);
+		for (int t = 0; t < 60 && !Shown(g, Menu_ + "GoodJob"); t++) g.Wait(1f);
+		Assert.True(Shown(g, Menu_ + "GoodJob"));
+		Assert.Equal(Score.score.ToString(), Text(g, Menu_ + "GoodJob/txt_score"));
+		Assert.EndsWith(" " + Score.score, Text(g, Menu_ + "GoodJob/txt_bestScore"));
+		Assert.Equal((int)Score.score, Data.I.pref_bestScore[0, 0]);
+		Assert.True(Data.I.pref_missionsDone[0, 0, 0]);
+		Assert.True(Data.I.pref_missionsDone[0, 0, 1]); // no death
+		Assert.Equal(1, Data.nbMedals);
+		g.Wait(5f);
+		Assert.True(Shown(g, Menu_ + "GoodJob/MedalNormal"));
+		Assert.True(Data.I.pref_coins.val > 500); // kills share plus the mission 0 coins
+		Assert.True(Data.I.pref_playerExp.val >= 250);
+		// the ship card of mission 1 was given with its popup
+		Assert.True(Data.I.pref_nbShip[1] > 1);
+	}
+
+	[Fact]
+	public void PauseResumeAndRetry() {
+		var g = Play();
+		Go(g);
+		var clock = PapierAMusique.I(PapierAMusique.Mode.Normal);
+		g.Tap(Hud + "TopBar/UIPause/btn_Pause");
+		Assert.True(Shown(g, Menu_ + "Pause"));
+		Assert.False(Shown(g, Hud.TrimEnd('/')));
+		Assert.Equal(Data.I.Lib.GetPlanetName(0) + "-1", Text(g, Menu_ + "Pause/txt_pauseLevel"));
+		float t0 = clock.time;
+		g.Wait(1f);
+		Assert.Equal(t0, clock.time);
+
+		g.Tap(Menu_ + "Pause/btn_Resume");
+		Assert.False(Shown(g, Menu_ + "Pause"));
+		g.Wait(0.5f);
+		Assert.True(clock.time > t0);
+
+		g.Wait(3f);
+		Assert.True(Score.score > 0);
+		g.Tap(Hud + "TopBar/UIPause/btn_Pause");
+		g.Tap(Menu_ + "Pause/btn_Retry");
+		g.Step(2);
+		Assert.False(Shown(g, Menu_ + "Pause"));
+		Assert.True(Shown(g, Hold));
+		Assert.Equal(0, Score.score);
+	}
+
+	[Fact]
+	public void HudMirrorsWhenTheSideSettingChanges() {
+		var g = Play();
+		Go(g);
+		var bar = (RectTransform)g.Find(Hud + "WeaponsBar").transform;
+		Assert.Equal(Vector2.zero, bar.anchorMin);
+		Data.I.pref_uiMode.val = Data.ConfigUIMode.Droite;
+		Assert.Equal(new Vector2(1, 0), bar.anchorMin);
+		Assert.Equal(0, g.Find(Hud + "TopBar/UIPause").transform.GetSiblingIndex());
+		Assert.Equal(2, g.Find(Hud + "TopBar/UIScore").transform.GetSiblingIndex());
+		Assert.Equal(global::Pan.Transition.MoveToRight, Menu.I.pan_ingame.anim[1].mode);
+		Data.I.pref_uiMode.val = Data.ConfigUIMode.Gauche;
+		Assert.Equal(Vector2.zero, bar.anchorMin);
+		Assert.Equal(0, g.Find(Hud + "TopBar/UIScore").transform.GetSiblingIndex());
+	}
+
+	[Fact]
+	public void HelpItemsGiveAmmoForCoinsAShieldAndRotatingBalls() {
+		var g = Play(d => d.pref_coins.val = 1500);
+		string help = Menu_ + "HelpItems/";
+		Assert.True(Shown(g, help + "btn_Active"));
+		Assert.Equal("1000", Text(g, help + "btn_Active/txt_free"));
+		g.Tap(help + "btn_Active");
+		Assert.Equal(500, Data.I.pref_coins.val);
+		Assert.Equal(4, GlobalWeapons.I.MolotovItem.ammo);
+		Assert.Equal("3000", Text(g, help + "btn_Active/txt_free"));
+		Assert.False(g.Get<Button>(help + "btn_Active").interactable); // 3000 is more than 500
+		g.Tap(help + "btn_Active");
+		Assert.True(Shown(g, Menu_ + "Help/HelpPopup"));
+
+		g.Tap(help + "btn_Shield"); // by video
+		Assert.True(Shown(g, "Canvas/Board/Players/Shield"));
+		g.Tap(help + "btn_Ball");
+		Assert.True(Shown(g, "Canvas/Board/Players/Ball0"));
+
+		Go(g);
+		ShotOnShip(g);
+		Assert.False(Player.Current.dead); // the shield takes the hit
+		g.Wait(1.5f);
+		Assert.False(Shown(g, "Canvas/Board/Players/Shield"));
+		ShotOnShip(g);
+		Assert.True(Player.Current.dead);
 	}
 }
