@@ -17,7 +17,6 @@ public class InGameTests {
 	/// first; levelInfo is set as LevelSelector.FIGHT sets it.
 	/// </summary>
 	static GamePlayer Play(Action<Data> setup = null) {
-		AppDomain.CurrentDomain.FirstChanceException += (o, e) => { if (!(e.Exception is System.IO.IOException) && !(e.Exception is System.Reflection.TargetInvocationException)) Console.Error.WriteLine("FIRST " + e.Exception); };
 		string prefs = Path.GetTempFileName();
 		if (setup != null) {
 			Engine.Reset();
@@ -259,6 +258,28 @@ public class InGameTests {
 		Assert.True(Data.I.pref_playerExp.val >= 250);
 		// the ship card of mission 1 was given with its popup
 		Assert.True(Data.I.pref_nbShip[1] > 1);
+		Assert.True(Shown(g, Menu_ + "PopupGift"));
+
+		g.Tap(Menu_ + "GoodJob/btn_Next");
+		Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+		Assert.False(LoadingScreen.loadShipConfig); // to the level map
+	}
+
+	[Fact]
+	public void AfterTheLastLevelNextShowsTheEndScreen() {
+		var g = Play(d => { d.pref_lastWorld.val = 1; d.pref_lastLevel.val = Data.levelsPerWorld - 1; });
+		Go(g);
+		for (int t = 0; t < 90 && !Shown(g, Menu_ + "GoodJob"); t++) {
+			if (Player.Current.dead || Player.newShip) { g.Release("Canvas/Board"); g.Drag(540, 400); }
+			g.Wait(1f);
+		}
+		Assert.True(Shown(g, Menu_ + "GoodJob"));
+		Assert.True(Data.I.pref_missionsDone[0, Data.nbLevels - 1, 0]);
+		g.Tap(Menu_ + "GoodJob/btn_Next");
+		Assert.True(Shown(g, Menu_ + "EndScreen"));
+		Assert.False(Shown(g, Menu_ + "GoodJob"));
+		g.Tap(Menu_ + "EndScreen/btn_Close");
+		Assert.Equal("Loading", SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]
