@@ -146,7 +146,7 @@ public class InGameTests {
 
 	[Fact]
 	public void ActiveItemIsUsedFromItsButton() {
-		foreach (int item in new[] { 0, 2 }) { // Molotov (owned at start), MegaBomb
+		foreach (int item in new[] { 0, 2, 3 }) { // Molotov (owned at start), MegaBomb, MonoLaser
 			var g = Play(d => { d.pref_configActif[0] = item; d.pref_tiersActif[item] = 0; });
 			Go(g);
 			string button = Hud + "WeaponsBar/btn_" + InGameScene.ItemNames[item];
@@ -174,9 +174,10 @@ public class InGameTests {
 		Assert.Equal("Ship1", Player.Current.name);
 		Assert.False(Shown(g, "Canvas/Board/Players/Ship0"));
 		Assert.True(Shown(g, "Canvas/Board/Players/Ship1"));
-		int shots = ConfigIngame.I.playersBulletMover[0].bullets.count;
+		Bullets shots = ConfigIngame.I.playersBulletMover[0].bullets;
+		shots.CleanBullets();
 		g.Wait(0.5f);
-		Assert.True(ConfigIngame.I.playersBulletMover[0].bullets.count > 0);
+		Assert.True(shots.count > 0); // the new ship fires
 	}
 
 	[Fact]

@@ -170,5 +170,81 @@ namespace Game.Tests {
 			Assert.True(popup.txt_giftType.gameObject.activeInHierarchy);
 			Assert.Equal(TextManager.translate["res_coins"], popup.txt_giftType.text);
 		}
+
+		/// <summary>The LevelSelector scene on a save where ship 2 is not owned and ship 5 is.</summary>
+		static GamePlayer MenuWithShip5(int cards) {
+			LoadingScreen.comeFrom = LoadingScreen.LoadingTo.Empty;
+			LoadingScreen.loadShipConfig = false;
+			var p = new GamePlayer(Path.GetTempFileName());
+			Data.AddWeapon(Data.WeaponType.Ship, 5, cards);
+			Data.I.pref_tiersShip[2] = -1;
+			Data.I.pref_configMain3[0] = 0;
+			Data.I.pref_configMain1[0] = 5;
+			UnityEngine.SceneManagement.SceneManager.LoadScene("LevelSelector");
+			p.Step(2);
+			return p;
+		}
+
+		static int[] GridIds(GamePlayer p) {
+			var ids = new List<int>();
+			foreach (SelectCard c in p.Find("ShipSelector/Viewport/Grid").GetComponentsInChildren<SelectCard>()) ids.Add(c.itemID);
+			return ids.ToArray();
+		}
+
+		// §10.4: opening the passive tab after a sorted ship view keeps every card's id: the next
+		// ship view still lists each ship once, owned first.
+		[Fact]
+		public void PassiveTab_KeepsTheShipCardsIds() {
+			GamePlayer p = MenuWithShip5(1);
+			p.Tap("Slot_Main2/Card");
+			p.Tap("ShipSelector/btn_Back");
+			p.Wait(0.5f);
+			p.Tap("Slot_Passive/Card");
+			Assert.Equal(new[] { 0, 1, 2 }, GridIds(p));
+			p.Tap("ShipSelector/btn_Back");
+			p.Wait(0.5f);
+			p.Tap("Slot_Main2/Card");
+
+			Assert.Equal(new[] { 0, 1, 5, 2, 3, 4, 6 }, GridIds(p));
+		}
+
+		// §10.5: evolving ship 5 while the pool is sorted (ship 2 not owned) redraws ship 5's card
+		// at its new tier, and no other card takes its pattern.
+		[Fact]
+		public void Evolve_RedrawsOnlyTheEvolvedShipsCard() {
+			GamePlayer p = MenuWithShip5(5);
+			p.Tap("Slot_Main1/Card");
+			p.Tap("ShipSelector/btn_Upgrade");
+			Assert.Equal(1, Data.I.pref_tiersShip[5]);
+
+			var cards = p.Find("ShipSelector/Viewport/Grid").GetComponentsInChildren<SelectCard>(true);
+			foreach (SelectCard c in cards) {
+				if (c.itemID == 5) Assert.Equal(1, c.weaponStaticIcon.tierIndex);
+				else Assert.NotEqual(5, c.weaponStaticIcon.weaponIndex);
+			}
+		}
+
+		static int Arriving() {
+			int n = 0;
+			foreach (SoundEventManager.Sound s in SoundEventManager.I.playing)
+				if (s.clip != null && s.clip.path.EndsWith("ShipArriving")) n++;
+			return n;
+		}
+
+		// §10.6: a level restarted from the pause menu loads once and plays "ShipArriving" once.
+		[Fact]
+		public void PauseRetry_PlaysTheArrivalOnce() {
+			var g = new GamePlayer(Path.GetTempFileName(), "InGame");
+			LevelSelector.SetLevelTrack();
+			g.Wait(1f);
+			Assert.Equal(1, Arriving());
+			g.Press("Canvas/Menu/StartPlaying");
+			g.Wait(2f);
+			g.Tap("Canvas/Menu/Game/TopBar/UIPause/btn_Pause");
+			g.Tap("Canvas/Menu/Pause/btn_Retry");
+			g.Wait(0.2f);
+
+			Assert.Equal(1, Arriving());
+		}
 	}
 }
