@@ -21,6 +21,16 @@ namespace Host {
 		/// <summary>Starts a fresh engine with the game's scenes, its saves in prefsFile, on the first scene.</summary>
 		public GamePlayer(string prefsFile, string firstScene = "LevelSelector") {
 			Engine.Reset();
+			// A fresh start, as a new process has it: the game's statics that outlive scenes.
+			LoadingScreen.comeFrom = LoadingScreen.LoadingTo.Empty;
+			LoadingScreen.loadShipConfig = false;
+			LevelSelector.levelInfo = null;
+			PapierAMusique.truePause = false;
+			ConfigIngame.levelEnded = false;
+			PlayerLifes.UsedExtraLife = false;
+			GoodJob.asked = false;
+			Player.newShip = false;
+			PluginScript.StoreAnswer = PluginProps.InAppType.InAppFailed;
 			PlayerPrefs.FilePath = prefsFile;
 			Cloud.CloudSave.Register(new MyCloudBag(), prefsFile + ".cloud");
 			Scenes.Register();
@@ -115,6 +125,8 @@ namespace Host {
 			var line = new StringBuilder(new string(' ', depth * 2) + t.name);
 			var text = t.GetComponent<Text>();
 			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) line.Append(" \"" + text.text.Replace("\n", " ") + "\"");
+			var bullets = t.GetComponent<Bullets>();
+			if (bullets != null && bullets.count > 0) line.Append(" (" + bullets.count + ")");
 			var slider = t.GetComponent<Slider>();
 			if (slider != null) line.Append(" [" + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
 			var button = t.GetComponent<Button>();
