@@ -55,6 +55,31 @@ public class InGameTests {
 		g.Wait(0.5f);
 	}
 
+	/// <summary>An enemy standing still at a board point (the bullet-shaped enemy set), with that much life.</summary>
+	static int Enemy(Vector2 at, float life) {
+		ConfigIngame.BulletSpawnerConfig set = ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemiesAsBullets];
+		int i = set.bm.AddBullet(0, Vector2.zero, at, 0, 0, 0, 0, null, 0);
+		set.bl.AddBullet(i, null);
+		set.bl.life[i] = life;
+		return i;
+	}
+
+	static float Life(int enemy) { return ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemiesAsBullets].bl.life[enemy]; }
+
+	/// <summary>How many of the ships' shots on the board use that sprite (each weapon has its own).</summary>
+	static int Shots(int sprite) {
+		Bullets b = ConfigIngame.I.playersBulletMover[0].bullets;
+		int n = 0;
+		for (int i = 0; i < b.count; i++) if (b.bullets[i].sprite == sprite) n++;
+		return n;
+	}
+
+	/// <summary>A bonus of that kind falls onto the ship, which collects it.</summary>
+	static void Pick(GamePlayer g, BonusItem.BonusType type) {
+		ConfigIngame.I.bonusMover.bullets.GetComponent<BonusSpawner>().Drop(Content.Bonuses[(int)type], Player.Current.center01);
+		g.Step(2);
+	}
+
 	[Fact]
 	public void LevelLoadsAndHoldToStartCountsDown() {
 		var g = Play();
@@ -353,5 +378,90 @@ public class InGameTests {
 		Assert.False(Shown(g, "Canvas/Board/Players/Shield"));
 		ShotOnShip(g);
 		Assert.True(Player.Current.dead);
+	}
+	[Fact]
+	public void LaserBeamStopsAtTheFirstEnemyAndShellsBurstIntoVolleys() {
+		var g = Play(d => {
+			d.pref_configMain1[0] = Content.LaserShip;
+			d.pref_configMain2[0] = 3; // the ship with bursting shells
+			d.pref_tiersShip[3] = 0;
+		});
+		Go(g);
+		Vector2 ship = Player.Current.center01;
+		int near = Enemy(ship + new Vector2(0, 0.2f), 1000);
+		int far = Enemy(ship + new Vector2(0, 0.4f), 1000);
+		g.Wait(0.5f);
+		Assert.True(Life(near) < 1000);
+		Assert.Equal(1000, Life(far));
+		var beam = (RectTransform)Player.Current.currentLaser.transform;
+		Assert.True(beam.sizeDelta.y < 0.2f * Screen.height);
+
+		g.Tap(Hud + "WeaponsBar/btn_SwitchShip");
+		g.Drag(540, 960);
+		g.Drag(540 + 216, 960); // out from under the enemies, which would stop the shells
+		ConfigIngame.I.playersBulletMover[0].bullets.CleanBullets();
+		g.Wait(1f);
+		Assert.True(Shots(2) > 0); // the shells
+		Assert.True(Shots(0) >= 6); // a shell's burst
+	}
+
+	[Fact]
+	public void EachActiveItemDoesItsEffect() {
+		foreach (int item in new[] { 1, 4, 5, 6 }) { // EMP, BulletRain, TurtleSpike, BombMissile
+			var g = Play(d => { d.pref_configActif[0] = item; d.pref_tiersActif[item] = 0; });
+			Go(g);
+			Bullets ennemyShots = ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemyShots].bm.bullets;
+			ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemyShots].bm.AddBullet(0, Vector2.zero, Player.Current.center01 + new Vector2(0.1f, 0.1f), 0, 0, 0, 0, null, 0);
+			int target = Enemy(Player.Current.center01 + new Vector2(0, 0.3f), 100000);
+			g.Tap(Hud + "WeaponsBar/btn_" + InGameScene.ItemNames[item]);
+			g.Wait(1f);
+			switch (item) {
+				case 1: Assert.Equal(0, ennemyShots.count); break; // the pulse clears enemy shots
+				case 4: Assert.True(Shots(1) > 0); break; // the rain, instead of the ship's shots
+				case 5: Assert.True(Shots(4) > 0); break; // the spikes
+				case 6: Assert.True(Life(target) < 100000 - 1000); break; // the missiles blow up on the enemy
+			}
+			Assert.Equal(item != 1, ennemyShots.count == 1);
+			Assert.Equal(item == 4 || item == 5, GlobalWeapons.I.overrideWeapon);
+			g.Wait(2f);
+			Assert.False(GlobalWeapons.I.overrideWeapon); // the ship's own weapon is back
+		}
+	}
+
+	[Fact]
+	public void PickupsRaisePowerAmmoRageAndGifts() {
+		var g = Play();
+		Go(g);
+		Pick(g, BonusItem.BonusType.PowerUp);
+		Assert.Equal(1, Player.Current.bonusLevel);
+		Assert.Equal("POWER UP!", Text(g, Hud + "TextEvents/TextEvent/txt_txtEvent"));
+		Pick(g, BonusItem.BonusType.Molotov);
+		Assert.Equal("4", Text(g, Hud + "WeaponsBar/btn_Molotov/txt_ammo"));
+		float rage = g.Get<Slider>(Hud + "TopBar/UIRage/RageGauge").value;
+		Pick(g, BonusItem.BonusType.RagBar);
+		Assert.Equal(rage + 0.25f, g.Get<Slider>(Hud + "TopBar/UIRage/RageGauge").value, 2);
+		Pick(g, BonusItem.BonusType.Gift);
+		Assert.Equal(1, PlayerStats.stats.collected_gift);
+		Assert.Equal(0, ConfigIngame.I.bonusMover.bullets.count);
+		for (int i = 0; i < 5; i++) Pick(g, BonusItem.BonusType.PowerUp);
+		Assert.Equal(ConfigIngame.I.maxBonusLevel - 1, Player.Current.bonusLevel);
+	}
+
+	[Fact]
+	public void FullRageFiresEveryShipsWeaponUntilItRunsOut() {
+		var g = Play();
+		Go(g);
+		for (int i = 0; i < 4 && !RagBar.I.rag; i++) Pick(g, BonusItem.BonusType.RagBar);
+		Assert.True(RagBar.I.rag);
+		ConfigIngame.I.playersBulletMover[0].bullets.CleanBullets();
+		g.Wait(1f);
+		Assert.True(Shots(1) > 0); // Ship1's weapon fires from Ship0
+		g.Wait(4.5f);
+		Assert.False(RagBar.I.rag);
+		Assert.Equal(0, g.Get<Slider>(Hud + "TopBar/UIRage/RageGauge").value);
+		ConfigIngame.I.playersBulletMover[0].bullets.CleanBullets();
+		g.Wait(1f);
+		Assert.Equal(0, Shots(1));
+		Assert.True(Shots(0) > 0);
 	}
 }
