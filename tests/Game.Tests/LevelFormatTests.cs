@@ -72,6 +72,29 @@ public class LevelFormatTests {
 	}
 
 	[Fact]
+	public void AWavesDurationAndWaitsCountTheTicksOfItsNoteValuesOnBothSides() {
+		Engine.Reset();
+		Content.Ensure();
+		Assert.Equal(2 * (int)PapierAMusique.TimeUnit.DoubleCroche, (int)PapierAMusique.TimeUnit.Croche);
+		Assert.Equal(2 * (int)PapierAMusique.TimeUnit.Croche, (int)PapierAMusique.TimeUnit.Noire);
+		List<ISequence<IEnnemyWaveRoot>> asset = ((ILevel)GameLib.I.levels_res[0]).ConvertAll(s => s), flat = Load(0).ConvertAll(s => s);
+		int waves = 0;
+		for (int i = 0; i < asset.Count; i++)
+			for (int j = 0; j < asset[i].ItemsLength; j++) {
+				IEnnemyWaveRoot a = asset[i].getItem(j), f = flat[i].getItem(j);
+				Assert.Equal(new[] { a.duration, a.ntickToWait, a.ntickToWaitAfter }, new[] { f.duration, f.ntickToWait, f.ntickToWaitAfter });
+				var w = a as IEnnemyWave;
+				if (w == null) { Assert.Equal(12, a.ntickToWait); continue; }
+				int between = (int)w.pauseBetween * w.pauseBetweenInt, after = (int)w.pauseAfter * w.pauseAfterInt;
+				Assert.Equal(between, a.ntickToWait);
+				Assert.Equal(after, a.ntickToWaitAfter);
+				Assert.Equal(after + between * w.dec.Length, a.duration);
+				waves++;
+			}
+		Assert.True(waves > 1);
+	}
+
+	[Fact]
 	public void AnEnnemysWeaponIsPickedByDifficultyElseItsOwn() {
 		Engine.Reset();
 		Content.Ensure();
