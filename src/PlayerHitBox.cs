@@ -18,7 +18,6 @@ public class PlayerHitBox : MonoBehaviour {
 
     void Update() {
         Player p = player;
-        // Nothing collides while the game clock is held (countdown, new ship arriving, pause).
         if (p.dead || p.garage || p.demo || p.papierAMusique.paused || PapierAMusique.truePause)
             return;
         Vector2 c = p.center01;

@@ -7,7 +7,7 @@ public class PlayerPreferenceArray2DInt : PlayerPreferenceData<int> {
     public event Action<int, int, int> onchange;
     readonly int n2;
 
-    public PlayerPreferenceArray2DInt(string key, int n1, int n2, int fill = 0) : base(key, Fill(n1 * n2, fill)) {
+    public PlayerPreferenceArray2DInt(string key, int n1, int n2) : base(key, Fill(n1 * n2, 0)) {
         this.n2 = n2;
     }
 

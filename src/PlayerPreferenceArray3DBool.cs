@@ -7,7 +7,7 @@ public class PlayerPreferenceArray3DBool : PlayerPreferenceData<bool> {
     public event Action<int, int, int, bool> onchange;
     readonly int n2, n3;
 
-    public PlayerPreferenceArray3DBool(string key, int n1, int n2, int n3, bool fill = false) : base(key, Fill(n1 * n2 * n3, fill)) {
+    public PlayerPreferenceArray3DBool(string key, int n1, int n2, int n3) : base(key, Fill(n1 * n2 * n3, false)) {
         this.n2 = n2;
         this.n3 = n3;
     }

@@ -7,7 +7,7 @@ public class PlayerPreferenceArray3DInt : PlayerPreferenceData<int> {
     public event Action<int, int, int, int> onchange;
     readonly int n2, n3;
 
-    public PlayerPreferenceArray3DInt(string key, int n1, int n2, int n3, int fill = 0) : base(key, Fill(n1 * n2 * n3, fill)) {
+    public PlayerPreferenceArray3DInt(string key, int n1, int n2, int n3) : base(key, Fill(n1 * n2 * n3, 0)) {
         this.n2 = n2;
         this.n3 = n3;
     }

@@ -6,7 +6,7 @@ using System;
 public class PlayerPreferenceArrayBool : PlayerPreferenceData<bool> {
     public event Action<int, bool> onchange;
 
-    public PlayerPreferenceArrayBool(string key, int n, bool fill = false) : base(key, Fill(n, fill)) {
+    public PlayerPreferenceArrayBool(string key, int n) : base(key, Fill(n, false)) {
     }
 
     public bool this[int i] {

@@ -2,6 +2,6 @@
 /// A stored bool.
 /// </summary>
 public class PlayerPreferenceBool : PlayerPreferenceValue<bool> {
-    public PlayerPreferenceBool(string key, bool val = false) : base(key, val) {
+    public PlayerPreferenceBool(string key) : base(key, false) {
     }
 }

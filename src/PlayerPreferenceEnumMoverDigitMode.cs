@@ -2,6 +2,6 @@
 /// The stored way the ship follows the finger.
 /// </summary>
 public class PlayerPreferenceEnumMoverDigitMode : PlayerPreferenceValue<PlayerMoverDigit.Mode> {
-    public PlayerPreferenceEnumMoverDigitMode(string key, PlayerMoverDigit.Mode val = default(PlayerMoverDigit.Mode)) : base(key, val) {
+    public PlayerPreferenceEnumMoverDigitMode(string key) : base(key, PlayerMoverDigit.Mode.Relative) {
     }
 }

@@ -2,6 +2,6 @@
 /// A stored float.
 /// </summary>
 public class PlayerPreferenceFloat : PlayerPreferenceValue<float> {
-    public PlayerPreferenceFloat(string key, float val = 0f) : base(key, val) {
+    public PlayerPreferenceFloat(string key, float val) : base(key, val) {
     }
 }

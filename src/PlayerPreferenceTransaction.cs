@@ -7,7 +7,7 @@ using System;
 public class PlayerPreferenceTransaction : PlayerPreferenceData<long>, IObservable<int> {
     public event Action<int> onchange;
 
-    public PlayerPreferenceTransaction(string key, int val = 0) : base(key, new long[] { val, 0 }) {
+    public PlayerPreferenceTransaction(string key, int val) : base(key, new long[] { val, 0 }) {
     }
 
     public int val {

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.AnimationCurve and Keyframe: Hermite segments between keys, clamped outside.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine {
     [Serializable]
@@ -38,9 +37,6 @@ namespace UnityEngine {
             }
         }
 
-        public int length { get { return m_Keys.Length; } }
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
         public float Evaluate(float time) {
             int n = m_Keys.Length;
             if (n == 0) return 0f;
@@ -56,25 +52,6 @@ namespace UnityEngine {
             float m0 = k0.outTangent * dt, m1 = k1.inTangent * dt;
             float t2 = t * t, t3 = t2 * t;
             return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * m0 + (-2f * t3 + 3f * t2) * k1.value + (t3 - t2) * m1;
-        }
-
-        /// Adds the key in time order and returns its index; -1 if a key already sits at that time.
-        public int AddKey(Keyframe key) {
-            for (int i = 0; i < m_Keys.Length; i++)
-                if (m_Keys[i].time == key.time) return -1;
-            var list = new List<Keyframe>(m_Keys);
-            int index = 0;
-            while (index < list.Count && list[index].time < key.time) index++;
-            list.Insert(index, key);
-            m_Keys = list.ToArray();
-            return index;
-        }
-
-        /// Adds a key with smooth tangents, as Unity.
-        public int AddKey(float time, float value) {
-            int index = AddKey(new Keyframe(time, value));
-            if (index >= 0) SmoothTangents(index, 0f);
-            return index;
         }
 
         /// Sets both tangents of the key to a weighted mean of the slopes to its neighbours (Unity's spline slope).
@@ -104,15 +81,6 @@ namespace UnityEngine {
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
             float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) {
-            return Linear(timeStart, value, timeEnd, value);
         }
     }
 }

@@ -44,17 +44,6 @@ namespace UnityEngine
         /// <summary>Like GameObject.Find, inactive objects included.</summary>
         public static GameObject Find(string path) { return FindPath(path, true); }
 
-        /// <summary>
-        /// Creates a prefab: a GameObject that is no part of any scene. It and everything under it never
-        /// run messages, are not found by Find/FindObjectOfType and survive scene loads; Instantiate
-        /// makes live copies. Build it bare, parent children (created bare too) under it, then add components.
-        /// </summary>
-        public static GameObject CreatePrefab(string name, params Type[] components) {
-            GameObject go = new GameObject(name, true);
-            foreach (Type t in components) go.AddComponent(t);
-            return go;
-        }
-
         /// <summary>Runs one frame of dt seconds.</summary>
         public static void Step(float dt) {
             Time.frameCount++;

@@ -12,7 +12,6 @@ namespace UnityEngine.Events {
         internal readonly List<Delegate> m_Calls = new List<Delegate>();
 
         public void RemoveAllListeners() { m_Calls.Clear(); }
-        public int listenerCount { get { return m_Calls.Count; } }
 
         /// The listeners as they are when the call starts; changes made during it apply next time.
         internal Delegate[] Snapshot() { return m_Calls.ToArray(); }
@@ -30,7 +29,6 @@ namespace UnityEngine.Events {
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase {
         public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
         public void Invoke(T0 arg0) {
             foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
         }

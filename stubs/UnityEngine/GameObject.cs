@@ -54,8 +54,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
-
         // ---- components ----
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -64,9 +62,10 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(m_transform is RectTransform)) ReplaceTransform(new RectTransform());
                 return m_transform;
             }
-            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && (t == typeof(RectTransform) ? !(m_transform is RectTransform) : GetComponent(t) == null)) AddComponent(t);
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true)) {
+                Type t = rc.m_Type0;
+                if (t == typeof(RectTransform) ? !(m_transform is RectTransform) : GetComponent(t) == null) AddComponent(t);
+            }
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_go = this;
             m_components.Add(c);
@@ -156,6 +155,5 @@ namespace UnityEngine
                 if (!go.m_destroyed && go.tag == tag && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
     }
 }

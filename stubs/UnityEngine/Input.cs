@@ -9,7 +9,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return s_position; } }
         public static bool GetMouseButton(int button) { return button == 0 && s_held; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
         /// <summary>1 while the finger is on the screen (and on the frames it touches or lifts).</summary>
         public static int touchCount { get { return s_held || s_down || s_up ? 1 : 0; } }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Object (Unity engine): base of every engine object, with Unity's
 // "destroyed is null" equality, Instantiate, Destroy and the Find functions.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -14,8 +13,6 @@ namespace UnityEngine
         string m_name = "";
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
-
-        public int GetInstanceID() { return m_id; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
 
@@ -42,9 +39,6 @@ namespace UnityEngine
             return Cloner.Clone(original, null, false, true, position, rotation);
         }
         public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, false, Vector3.zero, Quaternion.identity); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) {
-            return Cloner.Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-        }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
             return (T)Instantiate((Object)original, position, rotation);
@@ -77,14 +71,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) {
             foreach (Object o in Engine.FindAll(type)) return o;
             return null;
-        }
-        public static T[] FindObjectsOfType<T>() where T : Object {
-            List<T> r = new List<T>();
-            foreach (Object o in Engine.FindAll(typeof(T))) r.Add((T)o);
-            return r.ToArray();
-        }
-        public static Object[] FindObjectsOfType(Type type) {
-            return new List<Object>(Engine.FindAll(type)).ToArray();
         }
     }
 }

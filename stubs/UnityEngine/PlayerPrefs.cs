@@ -8,7 +8,7 @@ using System.Text;
 namespace UnityEngine
 {
     /// <summary>
-    /// Int, float and string values by key, kept in FilePath as "key=type:value" lines (key and value
+    /// Int and string values by key, kept in FilePath as "key=type:value" lines (key and value
     /// escaped). Loaded on first use; written on each Set, Delete and Save.
     /// </summary>
     public static class PlayerPrefs
@@ -28,15 +28,9 @@ namespace UnityEngine
             set { s_path = value; s_values = null; }
         }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) {
             object v;
             return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) {
@@ -45,20 +39,17 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
 
         /// <summary>Writes every value to FilePath.</summary>
         public static void Save() {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> kv in Values) {
-                string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                string val = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture)
-                    : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                string type = kv.Value is int ? "i" : "s";
+                string val = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(Escape(kv.Key)).Append('=').Append(type).Append(':').Append(Escape(val)).Append('\n');
             }
             File.WriteAllText(FilePath, sb.ToString());
@@ -81,7 +72,6 @@ namespace UnityEngine
                 char type = line[eq + 1];
                 string val = Unescape(line.Substring(eq + 3));
                 if (type == 'i') s_values[key] = int.Parse(val, CultureInfo.InvariantCulture);
-                else if (type == 'f') s_values[key] = float.Parse(val, CultureInfo.InvariantCulture);
                 else s_values[key] = val;
             }
         }

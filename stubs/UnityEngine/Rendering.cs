@@ -4,12 +4,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine {
     public class Renderer : Component {
-        bool m_Enabled = true;
-
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        /// The same material as sharedMaterial (no per-renderer copy here).
         public Material material { get; set; }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
     }
@@ -22,12 +17,10 @@ namespace UnityEngine {
 
     public sealed class MeshFilter : Component {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     /// An orthographic camera looking down +z.
     public sealed class Camera : Behaviour {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
 
@@ -65,7 +58,6 @@ namespace UnityEngine {
             set { m_RenderMode = value; if (isActiveAndEnabled) CanvasUpdateRegistry.DriveCanvas(this); }
         }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
         public float scaleFactor { get; set; } = 1f;
 
         public bool isRootCanvas {
@@ -77,15 +69,11 @@ namespace UnityEngine {
         }
 
         void OnEnable() { CanvasUpdateRegistry.DriveCanvas(this); }
-
-        /// Runs the layout and mesh updates now instead of at the end of the frame.
-        public static void ForceUpdateCanvases() { CanvasUpdateRegistry.PerformUpdate(); }
     }
 
     public sealed class CanvasGroup : Behaviour {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
 
@@ -93,17 +81,13 @@ namespace UnityEngine {
     public sealed class Gizmos {
         public static Color color { get; set; } = Color.white;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, MiddleCenter, MiddleRight }
 
     [System.Serializable]
     public class RectOffset {
         public int left, right, top, bottom;
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
     }
 }

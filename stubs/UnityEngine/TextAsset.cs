@@ -10,8 +10,6 @@ namespace UnityEngine
 
         /// <summary>Stand-in constructor: an asset holding these bytes.</summary>
         public TextAsset(byte[] bytes) { m_bytes = bytes; }
-        /// <summary>Stand-in constructor: an asset holding this text.</summary>
-        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text); }
 
         public byte[] bytes { get { return m_bytes; } }
         public string text { get { return Encoding.UTF8.GetString(m_bytes); } }

@@ -85,9 +85,6 @@ namespace UnityEngine.UI {
             m_Indices.AddRange(m.triangles);
         }
 
-        public int currentVertCount { get { return m_Positions.Count; } }
-        public int currentIndexCount { get { return m_Indices.Count; } }
-
         public void Clear() {
             m_Positions.Clear();
             m_Colors.Clear();
@@ -200,7 +197,6 @@ namespace UnityEngine.UI {
     }
 
     public abstract class MaskableGraphic : Graphic {
-        public bool maskable { get; set; } = true;
     }
 
     /// No font here: a Text holds its string and settings and builds an empty mesh.
@@ -235,16 +231,6 @@ namespace UnityEngine.UI {
             set { value = Mathf.Clamp01(value); if (m_FillAmount != value) { m_FillAmount = value; SetVerticesDirty(); } }
         }
 
-        public override Texture mainTexture {
-            get {
-                if (sprite == null) {
-                    if (material != null && material.mainTexture != null) return material.mainTexture;
-                    return s_WhiteTexture;
-                }
-                return sprite.texture;
-            }
-        }
-
         protected override void OnPopulateMesh(VertexHelper toFill) {
             if (sprite == null) { base.OnPopulateMesh(toFill); return; }
             Rect r = GetPixelAdjustedRect();
@@ -257,17 +243,6 @@ namespace UnityEngine.UI {
         [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture { get { return m_Texture; } set { if (m_Texture != value) { m_Texture = value; SetAllDirty(); } } }
-        public Rect uvRect { get { return m_UVRect; } set { if (m_UVRect != value) { m_UVRect = value; SetVerticesDirty(); } } }
-
-        public override Texture mainTexture {
-            get {
-                if (m_Texture == null) {
-                    if (material != null && material.mainTexture != null) return material.mainTexture;
-                    return s_WhiteTexture;
-                }
-                return m_Texture;
-            }
-        }
 
         protected override void OnPopulateMesh(VertexHelper vh) {
             Rect r = GetPixelAdjustedRect();
@@ -279,7 +254,6 @@ namespace UnityEngine.UI {
         [SerializeField] bool m_Interactable = true;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get; set; }
 
         /// interactable, and no CanvasGroup above (up to one with ignoreParentGroups) forbids it.
         public virtual bool IsInteractable() {
@@ -337,17 +311,12 @@ namespace UnityEngine.UI {
             set { Set(value); }
         }
 
-        public float normalizedValue {
-            get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-        }
-
-        protected virtual void Set(float input, bool sendCallback = true) {
+        protected virtual void Set(float input) {
             float v = Mathf.Clamp(input, minValue, maxValue);
             if (wholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
-            if (sendCallback) m_OnValueChanged.Invoke(v);
+            m_OnValueChanged.Invoke(v);
         }
     }
 
@@ -356,10 +325,7 @@ namespace UnityEngine.UI {
         public class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] float m_Value;
-        [SerializeField] float m_Size = 0.2f;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         /// Clamped to [0, 1]; onValueChanged runs when it changes.
         public float value {
@@ -371,17 +337,12 @@ namespace UnityEngine.UI {
                 m_OnValueChanged.Invoke(v);
             }
         }
-
-        public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
     }
 
     /// Data only: nothing scrolls by itself.
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour {
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
     }
 
     /// Data only: children are not laid out.
@@ -390,7 +351,6 @@ namespace UnityEngine.UI {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-        public TextAnchor childAlignment { get; set; }
     }
 
     public class GridLayoutGroup : LayoutGroup {
@@ -404,8 +364,6 @@ namespace UnityEngine.UI {
         public virtual float minHeight { get; set; } = -1f;
         public virtual float preferredWidth { get; set; } = -1f;
         public virtual float preferredHeight { get; set; } = -1f;
-        public virtual float flexibleWidth { get; set; } = -1f;
-        public virtual float flexibleHeight { get; set; } = -1f;
     }
 
     /// Resizes its RectTransform to aspectRatio (width / height) in the end-of-frame canvas pass.
