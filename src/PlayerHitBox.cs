@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The ship's hit circle (Player.HitboxSize), on a child of its Player. Each frame it tests the
-/// enemies and enemy shots: a touch destroys the ship unless invulnerable. Bonuses it touches are
+/// enemies, their laser beams and enemy shots: a touch destroys the ship unless invulnerable. Bonuses it touches are
 /// handed to the Player and removed. Nothing is tested while the game clock is held.
 /// </summary>
 public class PlayerHitBox : MonoBehaviour {
@@ -26,7 +26,8 @@ public class PlayerHitBox : MonoBehaviour {
 
         if (!invulnerable) {
             foreach (ConfigIngame.BulletSEnnemyConfig e in config.all_ennemys_config) {
-                if (touches(e.bm.bullets, c, r)) {
+                LaserBullet laser = e.bm.GetComponent<LaserBullet>();
+                if (touches(e.bm.bullets, c, r) || (laser != null && laser.Touch(c, r))) {
                     p.Destroyed();
                     return;
                 }

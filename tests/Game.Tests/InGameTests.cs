@@ -235,6 +235,20 @@ public class InGameTests {
 	}
 
 	[Fact]
+	public void AnEnemyLaserBeamThatReachesTheShipDestroysIt() {
+		var g = Play();
+		Go(g);
+		Bullets set = ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemiesAsBullets].bm.bullets;
+		int i = Enemy(Player.Current.center01 + new Vector2(0.3f, 0.4f), 1000);
+		set.GetComponent<LaserBullet>().StartLazer(i, 1, new Vector2[0], new[] { 0f }, 10f, 0.5f, 0.05f);
+		g.Wait(1f);
+		Assert.Equal(0, PlayerStats.stats.death);
+		set.bullets[i].center = Player.Current.center01 + new Vector2(0, 0.4f);
+		g.Wait(0.2f);
+		Assert.Equal(1, PlayerStats.stats.death);
+	}
+
+	[Fact]
 	public void GameOverRetryRestartsAndHomeGoesToTheLevelSelector() {
 		var g = Play();
 		Go(g);
