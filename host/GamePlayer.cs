@@ -52,6 +52,13 @@ namespace Host {
 			return go;
 		}
 
+		/// <summary>The active object at path: a finger reaches only what is shown.</summary>
+		GameObject Shown(string path) {
+			GameObject go = GameObject.Find(path);
+			if (go == null) throw new ArgumentException("no active object at " + path);
+			return go;
+		}
+
 		public T Get<T>(string path) where T : Component {
 			return Find(path).GetComponent<T>();
 		}
@@ -66,7 +73,7 @@ namespace Host {
 
 		/// <summary>Presses the finger on the object: Input's button goes down there and the object gets OnPointerDown.</summary>
 		public void Press(string path) {
-			GameObject go = Find(path);
+			GameObject go = Shown(path);
 			var p = Pointer(go);
 			Input.SetMouse(p.position, true);
 			foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(p);
@@ -74,7 +81,7 @@ namespace Host {
 		}
 
 		public void Release(string path) {
-			GameObject go = Find(path);
+			GameObject go = Shown(path);
 			var p = Pointer(go);
 			Input.SetMouse(Input.mousePosition, false);
 			foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(p);
@@ -83,7 +90,7 @@ namespace Host {
 
 		/// <summary>A tap: down, up and click, as a finger lifted on the same object.</summary>
 		public void Tap(string path) {
-			Tap(Find(path));
+			Tap(Shown(path));
 		}
 
 		/// <summary>A tap on one object, for same-named copies the game makes at run time (cards, list items).</summary>
@@ -99,7 +106,7 @@ namespace Host {
 		}
 
 		public void Slide(string path, float value) {
-			GameObject go = Find(path);
+			GameObject go = Shown(path);
 			var slider = go.GetComponent<Slider>();
 			if (slider != null) slider.value = value;
 			else go.GetComponent<Scrollbar>().value = value;

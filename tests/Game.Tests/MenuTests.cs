@@ -425,9 +425,6 @@ public class MenuTests {
 		Assert.True(Active(p, "DailyGift/Gift2/future"));
 		Assert.False(Active(p, "DailyGift/btn_Claim"));
 		Assert.True(Active(p, "DailyGift/NoClaim"));
-		p.Tap("DailyGift/btn_Claim");
-		p.Wait(1f);
-		Assert.Equal(600, Data.I.pref_coins.val);
 		Assert.False(p.Get<Image>("Pastilles/pastille_DailyGift").enabled);
 	}
 
