@@ -104,6 +104,7 @@ namespace Host {
 			ads.canvas = canvas;
 			ads.position = PluginProps.AdUserPos.BOTTOM;
 			sm.adsSprite = ads;
+			slide.AddComponent<PubInfo>(); // ScrollMenus sizes the strip with its static GetPubSize(adsSprite)
 			GameObject strip = SceneKit.Ui("Strip", slide.transform, typeof(AspectRatioFitter));
 			sm.scrollRect = (RectTransform)strip.transform;
 			sm.aspRat = strip.GetComponent<AspectRatioFitter>();
@@ -126,11 +127,23 @@ namespace Host {
 			// Bottom bar: five stops, one per page; 2 is the config page.
 			SliderWithMask bot = Swm(mainUI.transform, "BotSlider", 5, mm.BotSlider_CallBack, false);
 			bot.startPos = bot.positionID = 2;
-			bot.slider.onValueChanged.AddListener(v => { bot.UpdatePos(); sm.ReposScroll(); });
+			bot.slider.onValueChanged.AddListener(v => { bot.UpdatePos(); sm.ReposScroll(); bot.GetComponent<SwitchMenus>().OnChange_SliderValue(); });
 			sm.sliderMenus = bot.slider;
 			mm.swm_botUI = bot;
 			var follow = SceneKit.Ui("Highlight", bot.slider.transform).AddComponent<Follow>();
 			follow.target = bot.slider.transform.Find("Handle");
+			// The highlight is one stop wide; the slider resizes it when it repositions.
+			var hl = (RectTransform)follow.transform;
+			hl.anchorMin = Vector2.zero;
+			hl.anchorMax = new Vector2(0, 1);
+			var fit = follow.gameObject.AddComponent<AutoResize>();
+			fit.rect = hl;
+			fit.basedOnRectSize = true;
+			fit.baseRect = (RectTransform)bot.slider.transform;
+			fit.canvas = (RectTransform)rt;
+			fit.ratio = 1f / bot.nbPos;
+			fit.lockY = true;
+			bot.gameObject.AddComponent<SwitchMenus>();
 
 			var pastilles = SceneKit.Ui("Pastilles", mmT).AddComponent<PastilleQuests>();
 			mm.pastilleQuests = pastilles;
@@ -190,6 +203,13 @@ namespace Host {
 			ls.gpgsPanel = lsGo.AddComponent<GPGSPanel>();
 			ls.mainMenuSliders = new[] { follow };
 			BuildMap(ls, lsGo.transform, rt, mm, shopItemPrefab);
+			// A star field behind the map (nothing in src starts its warp).
+			var star = SceneKit.Ui("star", prefabs.transform).AddComponent<TrailRenderer>();
+			var stars = SceneKit.Ui("StarField", ls.pan_goToSpace.transform).AddComponent<SpeedOfLightFX>();
+			stars.prefab_star = star.gameObject;
+			stars.canvas = (RectTransform)rt;
+			stars.nbElem = 5;
+			stars.time = 1;
 			Btn(door.transform, "btn_GoToSpace", () => { ls.Go_LevelSelector(); ls.LevelSelector_UI(true); mm.MainMenu_UI(false); });
 
 			SceneKit.Fill(root);
@@ -394,6 +414,7 @@ namespace Host {
 			var timer = SceneKit.Ui("txt_timer", dailyRoot.transform, typeof(Text)).AddComponent<timerReset>();
 			timer.txt = timer.GetComponent<Text>();
 			timer.t = new ScriptFieldPlayerPreferenceDateTime { member = "pref_quests_daily_reset_date" };
+			timer.gameObject.AddComponent<CheckTimer>().callback = new Button.ButtonClickedEvent(); // a once-a-second tick, nothing bound
 
 			var sq = page.gameObject.AddComponent<SwitchQuests>();
 			SliderWithMask tabs = Swm(page, "TabsSlider", 2, sq.Switch, true);
@@ -518,6 +539,15 @@ namespace Host {
 				pn.txt_planetName = Txt(pn.pan_planetName.transform, "txt");
 				ls.planetNames[w] = pn;
 			}
+			// Dashes from planet to planet.
+			var hops = SceneKit.Ui<pointillésBase>("PlanetsPath", content);
+			hops.s = SceneKit.BlankSprite;
+			hops.from = new List<RectTransform>();
+			hops.to = new List<RectTransform>();
+			for (int w = 1; w < worlds; w++) {
+				hops.from.Add((RectTransform)content.Find("Planet" + w));
+				hops.to.Add((RectTransform)content.Find("Planet" + (w + 1)));
+			}
 			for (int i = 0; i < Data.nbLevels; i++) {
 				GameObject b = SceneKit.Ui("Level" + (i + 1), content, typeof(Image), typeof(AdvancedButton));
 				Place((RectTransform)b.transform, 300 + i * 450, 120);
@@ -638,6 +668,9 @@ namespace Host {
 			si.card_Desc = Txt(t, "card_Desc");
 			si.txt_exp = Txt(t, "txt_exp");
 			si.doubleCard = SceneKit.Ui("doubleCard", t);
+			go.AddComponent<LayoutElement>();
+			var le = go.AddComponent<UpdateLayoutElement_WithAspectRatioFitter>();
+			le.autoSetPreferedWidth = le.autoSetPreferedHeight = true;
 			si.cardPrefab = cardPrefab;
 			return si;
 		}

@@ -334,6 +334,8 @@ public class InGameTests {
 		float t0 = clock.time;
 		g.Wait(1f);
 		Assert.Equal(t0, clock.time);
+		// the chosen passive has eased to its spot (MoveHere)
+		Assert.Equal(g.Find(Menu_ + "Pause/PassifSpot").transform.position, g.Find(Menu_ + "Pause/Passifs/Passif0").transform.position);
 
 		g.Tap(Menu_ + "Pause/btn_Resume");
 		Assert.False(Shown(g, Menu_ + "Pause"));
@@ -477,5 +479,42 @@ public class InGameTests {
 		g.Wait(1f);
 		Assert.Equal(0, Shots(1));
 		Assert.True(Shots(0) > 0);
+	}
+
+	[Fact]
+	public void HomingMissilesTurnTowardAnEnemyAndEnemyMissilesChaseTheShip() {
+		var g = Play();
+		Go(g);
+		Bullets ennemies = ConfigIngame.I.all_ennemys_config[0].bm.bullets;
+		for (int t = 0; t < 300 && (ennemies.count == 0 || ennemies.bullets[0].center.x < 0.05f); t++) g.Step();
+		BulletMoverDirection missiles = ConfigIngame.I.playersBulletMover[1];
+		// heading straight up, the enemy up and to the left
+		int m = missiles.AddBullet(3, new Vector2(0, 0.5f), ennemies.bullets[0].center + new Vector2(0.1f, -0.3f), 0, 0, 0, 0, null, 0);
+		g.Step();
+		Assert.True(missiles.directions[m].x < -0.1f);
+		Assert.Equal(0.5f, missiles.directions[m].magnitude, 3);
+
+		// an enemy missile falling past the ship's side bends onto it
+		BulletMoverDirection chasers = ConfigIngame.I.ennemyBulletSpawnConfig[2].bm;
+		chasers.AddBullet(0, new Vector2(0, -0.3f), Player.Current.center01 + new Vector2(0.2f, 0.4f), 0, 0, 0, 0, null, 0);
+		g.Wait(3f);
+		Assert.Equal(1, PlayerStats.stats.death);
+	}
+
+	[Fact]
+	public void ABladeCutsTheEnemiesAlongItsEdgeAndStays() {
+		var g = Play();
+		Go(g);
+		BulletMoverDirection blades = ConfigIngame.I.playersBulletMover[2];
+		var w = ScriptableObject.CreateInstance<BulletWeaponScriptable>();
+		w.damage = 10;
+		Vector2 c = Player.Current.center01 + new Vector2(0.3f, 0.25f); // out of the ship's line of fire
+		int along = Enemy(c + new Vector2(0.1f, 0), 1000); // on the bar (too far for a round blade)
+		int across = Enemy(c + new Vector2(0, 0.1f), 1000); // as far, across the bar
+		blades.AddBullet(0, Vector2.zero, c, 0, 0, 0, 0, w, 0);
+		g.Step(3);
+		Assert.True(Life(along) < 1000);
+		Assert.Equal(1000, Life(across));
+		Assert.Equal(1, blades.bullets.count); // hits do not spend the blade
 	}
 }

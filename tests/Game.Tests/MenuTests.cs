@@ -408,6 +408,10 @@ public class MenuTests {
 		p.Step();
 		Assert.False(p.Get<Image>("Pastilles/pastille_quests").enabled);
 		Assert.Equal("0 / 2", quest.GetComponent<QuestsItem>().txtNumber.text);
+		Data.I.pref_quests_CountLevelUpCard.val = 3;
+		p.Step();
+		Assert.Equal("2 / 2", quest.GetComponent<QuestsItem>().txtNumber.text);
+		Assert.True(p.Get<Image>("Pastilles/pastille_quests").enabled);
 	}
 
 	[Fact]
