@@ -509,9 +509,10 @@ public class InGameTests {
 		var w = ScriptableObject.CreateInstance<BulletWeaponScriptable>();
 		w.damage = 10;
 		Vector2 c = Player.Current.center01 + new Vector2(0.3f, 0.25f); // out of the ship's line of fire
-		int along = Enemy(c + new Vector2(0.1f, 0), 1000); // on the bar (too far for a round blade)
-		int across = Enemy(c + new Vector2(0, 0.1f), 1000); // as far, across the bar
-		blades.AddBullet(0, Vector2.zero, c, 0, 0, 0, 0, w, 0);
+		// the bar stands upright: a round blade of its size would miss the first and hit the second
+		int along = Enemy(c + new Vector2(0, 0.11f), 1000);
+		int across = Enemy(c + new Vector2(0.1f, 0), 1000);
+		blades.AddBullet(0, Vector2.zero, c, Mathf.PI / 2, 0, 0, 0, w, 0);
 		g.Step(3);
 		Assert.True(Life(along) < 1000);
 		Assert.Equal(1000, Life(across));
