@@ -15,20 +15,16 @@ namespace Host {
 	/// </summary>
 	public static class SceneKit {
 		static readonly Assembly Game = typeof(Menu).Assembly;
-		static Texture2D blankTexture;
 		static Sprite blankSprite;
 
 		public static Sprite BlankSprite {
 			get {
-				if (blankSprite == null) {
-					blankTexture = new Texture2D(4, 4);
-					blankSprite = Sprite.Create(blankTexture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-				}
+				if (blankSprite == null) blankSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 				return blankSprite;
 			}
 		}
 
-		/// <summary>A UI object under parent, stretched over it unless a size is given.</summary>
+		/// <summary>A UI object under parent, stretched over it.</summary>
 		public static GameObject Ui(string name, Transform parent, params Type[] components) {
 			var go = new GameObject(name, typeof(RectTransform));
 			var rt = (RectTransform)go.transform;
@@ -84,7 +80,7 @@ namespace Host {
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
 			if (t == typeof(Sprite)) return BlankSprite;
-			if (t == typeof(Texture) || t == typeof(Texture2D)) { var s = BlankSprite; return blankTexture; }
+			if (t == typeof(Texture) || t == typeof(Texture2D)) return BlankSprite.texture;
 			if (t == typeof(Material)) return new Material(Shader.Find("UI/Default"));
 			if (t == typeof(Shader)) return Shader.Find("UI/Default");
 			if (t == typeof(AnimationCurve)) return AnimationCurve.Linear(0, 0, 1, 1);
