@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -16,7 +15,6 @@ namespace Host {
 	/// </summary>
 	public class GamePlayer {
 		public const float FrameTime = 1f / 30f;
-		public readonly StringWriter Log = new StringWriter();
 
 		/// <summary>Starts a fresh engine with the game's scenes, its saves in prefsFile, on the first scene.</summary>
 		public GamePlayer(string prefsFile, string firstScene = "LevelSelector") {
