@@ -23,6 +23,8 @@ namespace Host {
 		public const int PlayerShots = 0, EnnemyShots = 0, EnnemiesAsBullets = 1;
 		/// <summary>The ship whose tiers are plasmaSize prefabs (GameLib.l_weapons[LaserShip].tiers is empty).</summary>
 		public const int LaserShip = 2;
+		/// <summary>The ship firing homing missiles (bulletsIndex 1) and the one throwing blades (bulletsIndex 2).</summary>
+		public const int SeekerShip = 4, BladeShip = 5;
 		/// <summary>Index of BombMissileItem in GlobalWeapons' item list (the missiles' launchActif).</summary>
 		public const int BombMissileIndex = 6;
 
@@ -265,10 +267,12 @@ namespace Host {
 		/// <summary>
 		/// Ship weapons, one entry per ship id, tiers 0..Data.maxTransfoItem: each tier adds to the
 		/// same pattern. Ship 0 fires a spread, ship 1 alternates two steps on one track beside a
-		/// side track, ship 2 is the laser ship, ship 3 fires explosive shells that burst.
+		/// side track, ship 2 is the laser ship, ship 3 fires explosive shells that burst, ship 4
+		/// fires homing missiles (spawn config 1), ship 5 throws blades (spawn config 2, whose only
+		/// sprite is the blade).
 		/// </summary>
 		static List<GameLib.WeaponEntry> Ships(GameObject prefabs) {
-			string[] names = { "Falcon", "Hornet", "Lancer", "Mortar" };
+			string[] names = { "Falcon", "Hornet", "Lancer", "Mortar", "Seeker", "Blader" };
 			var l = new List<GameLib.WeaponEntry>();
 			var P = BulletWeaponScriptable.Kind.Player;
 			for (int id = 0; id < Data.nbShips; id++) {
@@ -284,6 +288,19 @@ namespace Host {
 					}
 					BulletWeaponMultiSeq w;
 					string n = e.name + t;
+					if (id == SeekerShip) {
+						BulletWeaponScriptable missile = Shot(n, P, PlayerShotSprites, 3, 2 + t, 1.2f, 0.6f, 15, TU.Blanche);
+						missile.bulletsIndex = 1;
+						e.tiers.Add(new Player.BulletShotData { seqs = Weapon(missile) });
+						continue;
+					}
+					if (id == BladeShip) {
+						BulletWeaponScriptable blade = Shot(n, P, PlayerShotSprites, 4, 2 + t, 0.6f, 0.5f, 12, TU.Noire);
+						blade.bulletsIndex = 2;
+						blade.spriteindice = 0;
+						e.tiers.Add(new Player.BulletShotData { seqs = Weapon(blade) });
+						continue;
+					}
 					switch (id % 4) {
 						case 0:
 							w = Weapon(Shot(n, P, PlayerShotSprites, 0, 3 + t, 0.5f, 1f, 10, TU.Noire));
@@ -344,8 +361,11 @@ namespace Host {
 			shell.eventWeapon = Shot("EnnemyShellBurst", E, EnnemyShotSprites, 0, 8, 2 * Mathf.PI, 0.3f, 1, TU.Ronde);
 			BulletWeaponMultiSeq[] perDifficulty = { Weapon(single), Weapon(fan), Weapon(shell) };
 
+			// Drones fire homing missiles (enemy spawn config 2) on Hard instead of the fan.
+			BulletWeaponScriptable seeker = Shot("EnnemySeeker", E, EnnemyShotSprites, 0, 1, 0f, 0.3f, 1, TU.Ronde);
+			seeker.bulletsIndex = 2;
 			c.drone = Ennemy("Drone", 0, 20, 10, EnnemyParam.EnnemyType.Base);
-			c.drone.WeaponsDifficulty = perDifficulty;
+			c.drone.WeaponsDifficulty = new[] { perDifficulty[0], Weapon(seeker), perDifficulty[2] };
 
 			// Launched like bullets; no weapon.
 			c.rock = Ennemy("Rock", 0, 10, 5, EnnemyParam.EnnemyType.None);
