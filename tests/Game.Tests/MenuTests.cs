@@ -11,9 +11,6 @@ using Xunit;
 public class MenuTests {
 	/// <summary>A fresh app on the LevelSelector scene; save (if given) edits the player's data before the scene is loaded again.</summary>
 	static GamePlayer Start(Action<Data> save = null) {
-		LoadingScreen.comeFrom = LoadingScreen.LoadingTo.Empty;
-		LoadingScreen.loadShipConfig = false;
-		PluginScript.StoreAnswer = PluginProps.InAppType.InAppFailed;
 		var p = new GamePlayer(Path.GetTempFileName());
 		if (save != null) {
 			save(Data.I);

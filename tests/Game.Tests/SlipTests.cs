@@ -173,8 +173,6 @@ namespace Game.Tests {
 
 		/// <summary>The LevelSelector scene on a save where ship 2 is not owned and ship 5 is.</summary>
 		static GamePlayer MenuWithShip5(int cards) {
-			LoadingScreen.comeFrom = LoadingScreen.LoadingTo.Empty;
-			LoadingScreen.loadShipConfig = false;
 			var p = new GamePlayer(Path.GetTempFileName());
 			Data.AddWeapon(Data.WeaponType.Ship, 5, cards);
 			Data.I.pref_tiersShip[2] = -1;
