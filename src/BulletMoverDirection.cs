@@ -21,10 +21,6 @@ public class BulletMoverDirection : BulletMover {
     BulletMoverEvent events;
     bool looked;
 
-    public override void Awake() {
-        base.Awake();
-    }
-
     protected override bool collides { get { return use_quadtree && !demo; } }
 
     protected override void Removed(int i, int last) {

@@ -12,6 +12,12 @@ public class DailyQuestsGraphicalSpawn : QuestsGraphicalSpawn {
         get { return new List<QuestsItem>(parent.GetComponentsInChildren<QuestsItem>(true)); }
     }
 
+    /// <summary>The first reset comes before the inherited Start builds the cards.</summary>
+    void Awake() {
+        q.Awake();
+        Update();
+    }
+
     void Update() {
         if (DateTime.Now < Data.I.pref_quests_daily_reset_date.val.AddMinutes(720)) {
             for (int i = 0; i < q.items.Count; i++)

@@ -26,10 +26,10 @@ public class Data : MonoBehaviour {
     public enum WeaponType { Ship, Actif, Passif }
     public enum ConfigUIMode { Gauche, Droite }
 
-    // Ship 3 is the laser ship. Actives are in GlobalWeapons' item order: Molotov, EMP, MegaBomb,
+    // Ship 2 is the laser ship. Actives are in GlobalWeapons' item order: Molotov, EMP, MegaBomb,
     // MonoLaser, BulletRain, TurtleSpike, BombMissile.
     // At least nbActifs and nbPassifs: MainMenu.Init_ShipSelectorGrid sizes its card pool by the
-    // largest count and treats every card as a ship (GAPS §11).
+    // largest count and updates every card as a ship.
     public const int nbShips = 7;
     public const int nbActifs = 7;
     public const int nbPassifs = 3;

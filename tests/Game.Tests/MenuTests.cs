@@ -391,6 +391,11 @@ public class MenuTests {
 		p.Slide("BotSlider/slider", 0.25f);
 		Assert.True(Active(p, "Strip/Quests"));
 		Assert.True(Active(p, "Scroll/DailyContent"));
+		// A new player's first visit shows the daily quests with their goals.
+		QuestsItem daily = p.Find("Scroll/DailyContent").transform.GetChild(0).GetComponent<QuestsItem>();
+		Assert.Equal("0 / 1", daily.txtNumber.text);
+		Assert.False(daily.completedObject.activeSelf);
+		Assert.Null(Engine.lastException);
 		Assert.True(p.Get<Image>("Pastilles/pastille_quests").enabled);
 		p.Tap("Quests/btn_TabQuests");
 		Assert.True(Active(p, "Scroll/QuestsContent"));
