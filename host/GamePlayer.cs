@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -50,11 +51,31 @@ namespace Host {
 			return go;
 		}
 
-		/// <summary>The active object at path: a finger reaches only what is shown.</summary>
-		GameObject Shown(string path) {
-			GameObject go = GameObject.Find(path);
-			if (go == null) throw new ArgumentException("no active object at " + path);
-			return go;
+		/// <summary>The n-th (from 0) shown object at path, in the order show lists them: a finger reaches only what is shown.</summary>
+		GameObject Shown(string path, int n = 0) {
+			var found = new List<GameObject>();
+			foreach (GameObject root in Engine.RootObjects.ToList())
+				if (root && root.activeSelf) Collect(root.transform, path.Trim('/').Split('/'), path.StartsWith("/"), found);
+			if (n >= found.Count) throw new ArgumentException("no active object at " + path + (n > 0 ? " " + n : ""));
+			return found[n];
+		}
+
+		static void Collect(Transform t, string[] parts, bool fromRoot, List<GameObject> found) {
+			Transform up = t;
+			int i = parts.Length - 1;
+			while (i >= 0 && up != null && up.name == parts[i]) { up = up.parent; i--; }
+			if (i < 0 && (!fromRoot || up == null)) found.Add(t.gameObject);
+			for (int c = 0; c < t.childCount; c++)
+				if (t.GetChild(c).gameObject.activeSelf) Collect(t.GetChild(c), parts, fromRoot, found);
+		}
+
+		/// <summary>The enabled handlers that take an event on go, as the engine's event system finds them: on go, or else on its nearest parent that has some.</summary>
+		static List<T> Handlers<T>(GameObject go) where T : class {
+			for (Transform t = go.transform; t != null; t = t.parent) {
+				var hs = t.GetComponents<T>().Where(h => !(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled).ToList();
+				if (hs.Count > 0) return hs;
+			}
+			return new List<T>();
 		}
 
 		public T Get<T>(string path) where T : Component {
@@ -70,35 +91,35 @@ namespace Host {
 		}
 
 		/// <summary>Presses the finger on the object: Input's button goes down there and the object gets OnPointerDown.</summary>
-		public void Press(string path) {
-			GameObject go = Shown(path);
+		public void Press(string path, int n = 0) {
+			GameObject go = Shown(path, n);
 			var p = Pointer(go);
 			Input.SetMouse(p.position, true);
-			foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(p);
+			foreach (var h in Handlers<IPointerDownHandler>(go)) h.OnPointerDown(p);
 			Step();
 		}
 
-		public void Release(string path) {
-			GameObject go = Shown(path);
+		public void Release(string path, int n = 0) {
+			GameObject go = Shown(path, n);
 			var p = Pointer(go);
 			Input.SetMouse(Input.mousePosition, false);
-			foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(p);
+			foreach (var h in Handlers<IPointerUpHandler>(go)) h.OnPointerUp(p);
 			Step();
 		}
 
 		/// <summary>A tap: down, up and click, as a finger lifted on the same object.</summary>
-		public void Tap(string path) {
-			Tap(Shown(path));
+		public void Tap(string path, int n = 0) {
+			Tap(Shown(path, n));
 		}
 
 		/// <summary>A tap on one object, for same-named copies the game makes at run time (cards, list items).</summary>
 		public void Tap(GameObject go) {
 			var p = Pointer(go);
 			Input.SetMouse(p.position, true);
-			foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(p);
+			foreach (var h in Handlers<IPointerDownHandler>(go)) h.OnPointerDown(p);
 			Input.SetMouse(p.position, false);
-			foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(p);
-			foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(p);
+			foreach (var h in Handlers<IPointerUpHandler>(go)) h.OnPointerUp(p);
+			foreach (var h in Handlers<IPointerClickHandler>(go)) h.OnPointerClick(p);
 			go.SendMessage("OnMouseUpAsButton");
 			Step();
 		}
@@ -106,7 +127,9 @@ namespace Host {
 		public void Slide(string path, float value) {
 			GameObject go = Shown(path);
 			var slider = go.GetComponent<Slider>();
+			var scroll = go.GetComponent<ScrollRect>();
 			if (slider != null) slider.value = value;
+			else if (scroll != null) scroll.verticalNormalizedPosition = value;
 			else go.GetComponent<Scrollbar>().value = value;
 			Step();
 		}
@@ -145,15 +168,20 @@ namespace Host {
 			}
 		}
 
+		// The count after a path (tap PATH N): which of the same-named shown objects.
+		static int Nth(string[] w) {
+			return w.Length > 2 ? int.Parse(w[2], CultureInfo.InvariantCulture) : 0;
+		}
+
 		/// <summary>Runs one line of touch input; returns false on quit.</summary>
 		public bool Run(string line, TextWriter output) {
 			string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0 || w[0].StartsWith("#")) return true;
 			try {
 				switch (w[0]) {
-					case "tap": Tap(w[1]); break;
-					case "press": Press(w[1]); break;
-					case "release": Release(w[1]); break;
+					case "tap": Tap(w[1], Nth(w)); break;
+					case "press": Press(w[1], Nth(w)); break;
+					case "release": Release(w[1], Nth(w)); break;
 					case "slide": Slide(w[1], float.Parse(w[2], CultureInfo.InvariantCulture)); break;
 					case "drag": Drag(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
 					case "wait": Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
@@ -172,7 +200,7 @@ namespace Host {
 		public static void Main(string[] args) {
 			string prefs = Environment.GetEnvironmentVariable("GAME_PREFS") ?? Path.Combine(Environment.CurrentDirectory, "playerprefs.txt");
 			var player = new GamePlayer(prefs);
-			Console.WriteLine("started: " + SceneManager.GetActiveScene().name + " (commands: tap/press/release PATH, slide PATH V, drag X Y, wait S, show, quit)");
+			Console.WriteLine("started: " + SceneManager.GetActiveScene().name + " (commands: tap/press/release PATH [N], slide PATH V, drag X Y, wait S, show, quit)");
 			string line;
 			while ((line = Console.ReadLine()) != null && player.Run(line, Console.Out)) { }
 			PlayerPrefs.Save();

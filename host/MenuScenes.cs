@@ -254,18 +254,21 @@ namespace Host {
 			string[] slots = { "Main1", "Main2", "Main3", "Active", "Passive" };
 			mm.weaponsConfig = new SelectCard[5];
 			mm.weaponsOrigins = new Transform[5];
+			var slotButtons = new AdvancedButton[5];
 			for (int i = 0; i < 5; i++) {
-				Transform slot = SceneKit.Ui("Slot_" + slots[i], page).transform;
+				// The slot is the button (a live preview card is not): it puts the tabs on its slot, then opens the selector.
+				int k = i;
+				Transform ct = null;
+				slotButtons[i] = ABtn(page, "Slot_" + slots[i], () => { mm.weapons_slider.SetPositionID(k); mm.Go_ShipSelector(ct); }, null);
+				Transform slot = slotButtons[i].transform;
 				SelectCard c = Card(slot, "Card");
-				c.isStaticPrevisu = true;
-				Transform ct = c.transform;
-				c.advBtn.onClick.AddListener(() => mm.Go_ShipSelector(ct));
+				ct = c.transform;
 				mm.weaponsConfig[i] = c;
 				mm.weaponsOrigins[i] = slot;
 				mm.weapons.Add(ct);
 			}
-			mm.btnCardActive = mm.weaponsConfig[3].advBtn;
-			mm.btnCardPassive = mm.weaponsConfig[4].advBtn;
+			mm.btnCardActive = slotButtons[3];
+			mm.btnCardPassive = slotButtons[4];
 			mm.btnCardActive.OnClickDisabled.AddListener(() => mm.Click_LockWeapon(0));
 			mm.btnCardPassive.OnClickDisabled.AddListener(() => mm.Click_LockWeapon(1));
 
@@ -339,7 +342,6 @@ namespace Host {
 			GameObject buy = Off(SceneKit.Ui("BuyCards", s));
 			mm.pan_buyCards = buy;
 			mm.buyCards_cardPreview = Card(buy.transform, "CardPreview");
-			mm.buyCards_cardPreview.isPrevisu = true;
 			mm.txt_evolve = Txt(buy.transform, "txt_evolve");
 			mm.buyCard_lvGauge = Sld(buy.transform, "gauge");
 			mm.buyCard_txt_progress = Txt(buy.transform, "txt_progress");
@@ -514,6 +516,7 @@ namespace Host {
 			content.pivot = new Vector2(0.5f, 0);
 			content.sizeDelta = new Vector2(0, 3000);
 			ls.levelsScrollRect.content = content;
+			ls.levelsScrollRect.onValueChanged.AddListener(v => ls.CheckPosPlanets());
 
 			var dots = SceneKit.Ui<pointillés>("Path", content);
 			dots.sprite = SceneKit.BlankSprite;
@@ -610,6 +613,7 @@ namespace Host {
 		static SelectCard Card(Transform parent, string name) {
 			GameObject go = SceneKit.Ui(name, parent, typeof(Image));
 			var c = go.AddComponent<SelectCard>();
+			c.isPrevisu = true; // a live preview; the grid's copies are made static
 			Transform t = go.transform;
 			c.img_cardBG = Img(t, "bg");
 			c.weaponBord = Img(t, "bord");
@@ -649,6 +653,7 @@ namespace Host {
 
 		static T Icon<T>(Transform parent, string name) where T : WeaponIconBase {
 			var icon = SceneKit.Ui<T>(name, parent);
+			icon.weaponIndex = -1; // no item yet: the first state draws
 			icon.player = (RectTransform)SceneKit.Ui("player", icon.transform).transform;
 			icon.hitboxFX = hitboxFX;
 			icon._shootFX = hitboxFX;

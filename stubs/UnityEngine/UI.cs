@@ -339,10 +339,38 @@ namespace UnityEngine.UI {
         }
     }
 
-    /// Data only: nothing scrolls by itself.
+    /// No dragging: the content moves when a script or verticalNormalizedPosition moves it, and
+    /// each move raises onValueChanged in the next LateUpdate, as in the engine.
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour {
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        Vector2 m_PrevPosition;
+
         public RectTransform content { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
+        /// 0 with the content's bottom on the view's bottom, 1 with its top on the view's top.
+        public float verticalNormalizedPosition {
+            get { float hidden = Hidden(); return hidden <= 0 ? 0 : -Bottom() / hidden; }
+            set { content.anchoredPosition += new Vector2(0, -value * Hidden() - Bottom()); }
+        }
+
+        RectTransform view { get { return (RectTransform)transform; } }
+
+        // How far the content's bottom edge lies above the view's, in the view's units.
+        float Bottom() {
+            return view.InverseTransformPoint(content.TransformPoint(new Vector3(0, content.rect.yMin, 0))).y - view.rect.yMin;
+        }
+
+        float Hidden() { return content.rect.height - view.rect.height; }
+
+        void LateUpdate() {
+            if (content == null || content.anchoredPosition == m_PrevPosition) return;
+            m_PrevPosition = content.anchoredPosition;
+            onValueChanged.Invoke(new Vector2(0, verticalNormalizedPosition));
+        }
     }
 
     /// Data only: children are not laid out.

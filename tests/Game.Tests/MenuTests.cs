@@ -61,25 +61,37 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Selector_ListsOwnedShipsFirst_AndEquipsThePickedOne() {
-		var p = Start(d => Data.AddWeapon(Data.WeaponType.Ship, 5, 1));
+	public void Selector_ListsOwnedShipsFirst_AndEquipsThePickedOneInTheTappedSlot() {
+		var p = Start(d => { Data.AddWeapon(Data.WeaponType.Ship, 5, 1); Data.AddWeapon(Data.WeaponType.Actif, 3, 1); });
 		Assert.True(Data.I.pref_newShip[5]);
-		p.Tap("Slot_Main1/Card");
+		p.Tap("Slot_Active/Card");
+		p.Tap(GridCard(p, 3));
+		Assert.Equal(3, Data.I.pref_configActif[0]);
+		p.Tap("ShipSelector/btn_Back");
+		p.Wait(0.5f);
+		Assert.Equal(3, p.Get<SelectCard>("Slot_Active/Card").itemID);
+
+		p.Tap("Slot_Main2/Card");
 		Assert.True(Active(p, "ShipSelector"));
 		Assert.False(Active(p, "Configs"));
 		var shown = p.Find("ShipSelector/Viewport/Grid").GetComponentsInChildren<SelectCard>().Select(c => c.itemID).ToArray();
 		Assert.Equal(new[] { 0, 1, 2, 5, 3, 4, 6 }, shown);
 		Assert.False(Data.I.pref_newShip[5]);
-		Assert.Equal(Data.GetCardName(Data.WeaponType.Ship, 0), Text(p, "ShipSelector/txt_weaponName"));
+		Assert.Equal(Data.GetCardName(Data.WeaponType.Ship, 1), Text(p, "ShipSelector/txt_weaponName"));
 
 		p.Tap(GridCard(p, 5));
-		Assert.Equal(5, Data.I.pref_configMain1[0]);
+		Assert.Equal(5, Data.I.pref_configMain2[0]);
+		Assert.Equal(0, Data.I.pref_configMain1[0]);
 		Assert.True(GridCard(p, 5).GetComponent<SelectCard>().icn_used_ship.activeSelf);
-		Assert.False(GridCard(p, 0).GetComponent<SelectCard>().icn_used_ship.activeSelf);
+		Assert.False(GridCard(p, 1).GetComponent<SelectCard>().icn_used_ship.activeSelf);
 		p.Tap("ShipSelector/btn_Back");
 		p.Wait(0.5f);
 		Assert.True(Active(p, "Configs"));
-		Assert.Equal(5, p.Get<SelectCard>("Slot_Main1/Card").itemID);
+		var slot = p.Get<SelectCard>("Slot_Main2/Card");
+		Assert.Equal(5, slot.itemID);
+		p.Wait(1f);
+		Assert.Equal(5, slot.weaponIcon.weaponIndex);
+		Assert.True(slot.weaponIcon.GetComponentsInChildren<Bullets>().Sum(b => b.count) > 0);
 	}
 
 	[Fact]
@@ -150,6 +162,8 @@ public class MenuTests {
 	[Fact]
 	public void WeaponPreviews_DrawTheShotPattern_AndCardsShowDps() {
 		var p = Start();
+		p.Wait(1f);
+		Assert.True(p.Get<SelectCard>("Slot_Main1/Card").weaponIcon.GetComponentsInChildren<Bullets>().Sum(b => b.count) > 0);
 		p.Tap("Slot_Main1/Card");
 		Assert.NotEqual("0", Text(p, "ShipSelector/txt_weaponDPS"));
 		var still = GridCard(p, 0).GetComponentInChildren<WeaponStaticIcon>();
@@ -307,11 +321,11 @@ public class MenuTests {
 		Assert.True(Active(p, "Planet1/PlanetName"));
 		Assert.False(Active(p, "Planet2/PlanetName"));
 		Assert.Equal(Data.I.Lib.GetPlanetName(0), Text(p, "Planet1/PlanetName/txt"));
-		var content = p.Get<ScrollRect>("LevelSelector/Space/Levels").content;
-		content.anchoredPosition = new Vector2(0, -1080);
-		LevelSelector.I.CheckPosPlanets();
+		p.Slide("Space/Levels", 1f);
 		Assert.False(Active(p, "Planet1/PlanetName"));
 		Assert.True(Active(p, "Planet2/PlanetName"));
+		p.Slide("Space/Levels", 0.3f);
+		Assert.True(Active(p, "Planet1/PlanetName") && Active(p, "Planet2/PlanetName"));
 		p.Tap("Content/Planet2");
 		p.Wait(0.5f);
 		Assert.Equal("LevelSelector", SceneManager.GetActiveScene().name);
@@ -336,7 +350,7 @@ public class MenuTests {
 		p.Tap("TopUI/btn_Avatar");
 		p.Step();
 		Assert.False(p.Get<Image>("pastille_avatar").enabled);
-		p.Tap(avatar(2));
+		p.Run("tap AvatarSelector/Grid/prefab_avatar(Clone) 1", TextWriter.Null); // owned ones first: avatar 0, then 2
 		Assert.Equal(2, Data.I.pref_currentAvatar.val);
 		Assert.Equal(Data.I.Lib.GetAvatar(2), p.Get<Image>("TopUI/btn_Avatar").sprite);
 		Assert.False(Active(p, "TopUI/AvatarSelector"));
