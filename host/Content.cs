@@ -490,7 +490,13 @@ namespace Host {
 			bool boss = i % Data.levelsPerWorld == Data.levelsPerWorld - 1;
 			var waves = new List<EnnemyWaveRoot>();
 			waves.Add(Drones(c, 3 + i % Data.levelsPerWorld, 1));
-			waves.Add(Rocks(c, 2, 4));
+			if (i == 1) {
+				// An announced rock storm, one rock every 0.3 s with no drops: firing into it passes the first combo milestone.
+				waves.Add(Message("ROCK STORM", false));
+				EnnemyWaveLikeBullet storm = Rocks(c, 32, 4);
+				storm.bonusRand = new float[storm.bonuses.Length];
+				waves.Add(storm);
+			} else waves.Add(Rocks(c, 2, 4));
 			if (boss) {
 				waves.Add(Message("WARNING", true));
 				waves.Add(Boss(c, 4));

@@ -186,6 +186,8 @@ namespace Host {
 					case "drag": Drag(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
 					case "wait": Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
 					case "show": output.Write(Show()); break;
+					case "background": Engine.SetApplicationPause(true); Step(); break; // the phone sends the app away
+					case "foreground": Engine.SetApplicationPause(false); Step(); break; // and brings it back
 					case "quit": return false;
 					default: output.WriteLine("unknown command: " + w[0]); break;
 				}
@@ -200,7 +202,7 @@ namespace Host {
 		public static void Main(string[] args) {
 			string prefs = Environment.GetEnvironmentVariable("GAME_PREFS") ?? Path.Combine(Environment.CurrentDirectory, "playerprefs.txt");
 			var player = new GamePlayer(prefs);
-			Console.WriteLine("started: " + SceneManager.GetActiveScene().name + " (commands: tap/press/release PATH [N], slide PATH V, drag X Y, wait S, show, quit)");
+			Console.WriteLine("started: " + SceneManager.GetActiveScene().name + " (commands: tap/press/release PATH [N], slide PATH V, drag X Y, wait S, show, background, foreground, quit)");
 			string line;
 			while ((line = Console.ReadLine()) != null && player.Run(line, Console.Out)) { }
 			PlayerPrefs.Save();

@@ -120,6 +120,8 @@ public class InGameTests {
 		Bullets shots = ConfigIngame.I.playersBulletMover[0].bullets;
 		Assert.True(shots.count > 0);
 		Assert.True(shots.bullets[0].center.y > after.y);
+		Assert.True(ConfigIngame.I.particules_shoot.count > 0); // the muzzle flash
+		Assert.True(ConfigIngame.I.particules_hitbox.count > 0); // the hitbox glow
 		var clock = PapierAMusique.I(PapierAMusique.Mode.Normal);
 		clock.paused = true;
 		g.Wait(1f);
@@ -170,24 +172,37 @@ public class InGameTests {
 	}
 
 	[Fact]
-	public void ActiveItemIsUsedFromItsButton() {
-		foreach (int item in new[] { 0, 2, 3 }) { // Molotov (owned at start), MegaBomb, MonoLaser
-			var g = Play(d => { d.pref_configActif[0] = item; d.pref_tiersActif[item] = 0; });
-			Go(g);
-			string button = Hud + "WeaponsBar/btn_" + InGameScene.ItemNames[item];
-			Assert.True(Shown(g, button));
-			Assert.Equal("3", Text(g, button + "/txt_ammo"));
-			g.Tap(button);
-			Assert.Equal("2", Text(g, button + "/txt_ammo"));
-			Assert.Equal(1, PlayerStats.stats.activeWeaponsUsed);
-			Assert.Equal(1, Data.I.pref_quests_activeWeaponsKind[item]);
-			Assert.True(g.Get<Image>(button + "/Reload").fillAmount > 0);
-			g.Tap(button); // reloading: refused
-			Assert.Equal("2", Text(g, button + "/txt_ammo"));
-			g.Wait(1f);
-			g.Tap(button);
-			Assert.Equal("1", Text(g, button + "/txt_ammo"));
+	public void TheSecondLevelAnnouncesItsRockStormWhoseKillsPassTheFirstComboMilestone() {
+		var g = Play(d => d.pref_lastLevel.val = 1);
+		Go(g);
+		string ev = Hud + "TextEvents/TextEvent";
+		bool announced = false;
+		for (int t = 0; t < 20 * 30 && !(Shown(g, ev) && Text(g, ev + "/txt_txtEvent") == "x25"); t++) {
+			g.Step();
+			announced |= Shown(g, ev) && Text(g, ev + "/txt_txtEvent") == "ROCK STORM";
 		}
+		Assert.True(announced);
+		Assert.Equal("x25", Text(g, ev + "/txt_txtEvent"));
+		Assert.True(int.Parse(Text(g, Hud + "TopBar/UIScore/txt_multiplicator")) >= 25);
+	}
+
+	[Fact]
+	public void ActiveItemIsUsedFromItsButton() {
+		var g = Play(); // Molotov, owned at start
+		Go(g);
+		string button = Hud + "WeaponsBar/btn_Molotov";
+		Assert.True(Shown(g, button));
+		Assert.Equal("3", Text(g, button + "/txt_ammo"));
+		g.Tap(button);
+		Assert.Equal("2", Text(g, button + "/txt_ammo"));
+		Assert.Equal(1, PlayerStats.stats.activeWeaponsUsed);
+		Assert.Equal(1, Data.I.pref_quests_activeWeaponsKind[0]);
+		Assert.True(g.Get<Image>(button + "/Reload").fillAmount > 0);
+		g.Tap(button); // reloading: refused
+		Assert.Equal("2", Text(g, button + "/txt_ammo"));
+		g.Wait(1f);
+		g.Tap(button);
+		Assert.Equal("1", Text(g, button + "/txt_ammo"));
 	}
 
 	[Fact]
@@ -324,11 +339,17 @@ public class InGameTests {
 
 	[Fact]
 	public void PauseResumeAndRetry() {
-		var g = Play();
+		var g = Play(d => d.pref_sfxVolume.val = 0);
 		Go(g);
 		var clock = PapierAMusique.I(PapierAMusique.Mode.Normal);
 		g.Tap(Hud + "TopBar/UIPause/btn_Pause");
 		Assert.True(Shown(g, Menu_ + "Pause"));
+		Assert.Equal(0, g.Get<Slider>(Menu_ + "Pause/SfxSlider").value);
+		Assert.True(Shown(g, Menu_ + "Pause/icn_soundOff"));
+		g.Slide(Menu_ + "Pause/SfxSlider", 0.6f);
+		Assert.True(Shown(g, Menu_ + "Pause/icn_soundOn"));
+		Assert.False(Shown(g, Menu_ + "Pause/icn_soundOff"));
+		Assert.Equal(0.6f, Data.I.pref_sfxVolume.val);
 		Assert.False(Shown(g, Hud.TrimEnd('/')));
 		Assert.Equal(Data.I.Lib.GetPlanetName(0) + "-1", Text(g, Menu_ + "Pause/txt_pauseLevel"));
 		float t0 = clock.time;
@@ -344,7 +365,11 @@ public class InGameTests {
 
 		g.Wait(3f);
 		Assert.True(Score.score > 0);
-		g.Tap(Hud + "TopBar/UIPause/btn_Pause");
+		g.Run("background", TextWriter.Null); // the app leaves mid-level: paused
+		Assert.True(Shown(g, Menu_ + "Pause"));
+		t0 = clock.time;
+		g.Wait(1f);
+		Assert.Equal(t0, clock.time);
 		g.Tap(Menu_ + "Pause/btn_Retry");
 		g.Step(2);
 		Assert.False(Shown(g, Menu_ + "Pause"));
@@ -423,22 +448,30 @@ public class InGameTests {
 
 	[Fact]
 	public void EachActiveItemDoesItsEffect() {
-		foreach (int item in new[] { 1, 4, 5, 6 }) { // EMP, BulletRain, TurtleSpike, BombMissile
+		for (int item = 0; item < Data.nbActifs; item++) {
 			var g = Play(d => { d.pref_configActif[0] = item; d.pref_tiersActif[item] = 0; });
 			Go(g);
 			Bullets ennemyShots = ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemyShots].bm.bullets;
 			ConfigIngame.I.ennemyBulletSpawnConfig[Content.EnnemyShots].bm.AddBullet(0, Vector2.zero, Player.Current.center01 + new Vector2(0.1f, 0.1f), 0, 0, 0, 0, null, 0);
-			int target = Enemy(Player.Current.center01 + new Vector2(0, 0.3f), 100000);
+			int target = Enemy(Player.Current.center01 + new Vector2(0, 0.25f), 100000);
 			g.Tap(Hud + "WeaponsBar/btn_" + InGameScene.ItemNames[item]);
 			g.Wait(1f);
 			switch (item) {
+				case 0: Assert.True(Life(target) < 100000 - 500); break; // the fire burns the enemy (the ship's shots alone take some 200)
 				case 1: Assert.Equal(0, ennemyShots.count); break; // the pulse clears enemy shots
+				case 2: Assert.True(Life(target) < 100000 - 1000); break; // the bomb, whose pulse also clears the shots
+				case 3: // the beam, with the ship's shots held
+					Assert.True(Shown(g, "Canvas/Board/Players/Ship0/MonoLaser"));
+					float before = Life(target);
+					g.Wait(0.5f);
+					Assert.True(Life(target) < before);
+					break;
 				case 4: Assert.True(Shots(1) > 0); break; // the rain, instead of the ship's shots
 				case 5: Assert.True(Shots(4) > 0); break; // the spikes
 				case 6: Assert.True(Life(target) < 100000 - 1000); break; // the missiles blow up on the enemy
 			}
-			Assert.Equal(item != 1, ennemyShots.count == 1);
-			Assert.Equal(item == 4 || item == 5, GlobalWeapons.I.overrideWeapon);
+			Assert.Equal(item != 1 && item != 2, ennemyShots.count == 1);
+			Assert.Equal(item >= 3 && item <= 5, GlobalWeapons.I.overrideWeapon);
 			g.Wait(2f);
 			Assert.False(GlobalWeapons.I.overrideWeapon); // the ship's own weapon is back
 		}

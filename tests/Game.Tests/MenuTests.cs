@@ -446,6 +446,14 @@ public class MenuTests {
 		Assert.False(Active(p, "DailyGift/btn_Claim"));
 		Assert.True(Active(p, "DailyGift/NoClaim"));
 		Assert.False(p.Get<Image>("Pastilles/pastille_DailyGift").enabled);
+
+		var dg = p.Get<DailyGifts>("Strip/DailyGift");
+		dg.startDate = dg.startDate.AddDays(-1); // a day later the app comes back to the page
+		p.Step();
+		Assert.False(Active(p, "DailyGift/btn_Claim"));
+		p.Run("foreground", TextWriter.Null);
+		Assert.True(Active(p, "DailyGift/Gift2/current"));
+		Assert.True(Active(p, "DailyGift/btn_Claim"));
 	}
 
 	[Fact]

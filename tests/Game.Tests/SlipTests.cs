@@ -20,7 +20,7 @@ namespace Game.Tests {
 			for (int i = 0; i < n; i++) Engine.Step(1f / 30f);
 		}
 
-		// a ship change resets the hitbox and laser-impact layers it moves under the new ship.
+		// A ship change resets the hitbox and laser-impact layers it moves under the new ship.
 		[Fact]
 		public void ShipChange_ClearsHitboxAndLaserImpactParticles() {
 			Fresh();
@@ -44,7 +44,7 @@ namespace Game.Tests {
 			Assert.Same(second.transform, config.particules_hitbox.transform.parent);
 		}
 
-		// a timed muzzle FX emits what is owed over its time (3 bursts of 10 in 1 s), not a
+		// A timed muzzle FX emits what is owed over its time (3 bursts of 10 in 1 s), not a
 		// full burst every frame.
 		[Fact]
 		public void TimedShotFx_EmitsOnlyTheOwedBursts() {
@@ -68,7 +68,7 @@ namespace Game.Tests {
 			Assert.InRange(layer.count, 50, 60);
 		}
 
-		// a weapon track replays its pattern each cycle: one step of 2 shots whose volley
+		// A weapon track replays its pattern each cycle: one step of 2 shots whose volley
 		// widens by one per repeat fires 1, 2, then 1, 2 again.
 		[Fact]
 		public void WeaponTrack_RestartsItsPatternEveryCycle() {
@@ -110,7 +110,7 @@ namespace Game.Tests {
 			void OnEnable() { count++; }
 		}
 
-		// after the top bar is shown again, one tap on the greyed "coins for crystals" button
+		// After the top bar is shown again, one tap on the greyed "coins for crystals" button
 		// shows the "not enough crystals" help once.
 		[Fact]
 		public void TopBarShownTwice_DisabledBuyTapHelpsOnce() {
@@ -140,7 +140,7 @@ namespace Game.Tests {
 			Assert.True(top.helpButton.popup.activeSelf);
 		}
 
-		// after a simple display of a weapon card, the next reward popup (coins given) still
+		// After a simple display of a weapon card, the next reward popup (coins given) still
 		// shows its type label.
 		[Fact]
 		public void RewardPopup_AfterCardDisplay_ShowsTypeLabel() {
@@ -189,7 +189,7 @@ namespace Game.Tests {
 			return ids.ToArray();
 		}
 
-		// opening the passive tab after a sorted ship view keeps every card's id: the next
+		// Opening the passive tab after a sorted ship view keeps every card's id: the next
 		// ship view still lists each ship once, owned first.
 		[Fact]
 		public void PassiveTab_KeepsTheShipCardsIds() {
@@ -206,7 +206,7 @@ namespace Game.Tests {
 			Assert.Equal(new[] { 0, 1, 5, 2, 3, 4, 6 }, GridIds(p));
 		}
 
-		// evolving ship 5 while the pool is sorted (ship 2 not owned) redraws ship 5's card
+		// Evolving ship 5 while the pool is sorted (ship 2 not owned) redraws ship 5's card
 		// at its new tier, and no other card takes its pattern.
 		[Fact]
 		public void Evolve_RedrawsOnlyTheEvolvedShipsCard() {
@@ -229,7 +229,7 @@ namespace Game.Tests {
 			return n;
 		}
 
-		// a level restarted from the pause menu loads once and plays "ShipArriving" once.
+		// A level restarted from the pause menu loads once and plays "ShipArriving" once.
 		[Fact]
 		public void PauseRetry_PlaysTheArrivalOnce() {
 			var g = new GamePlayer(Path.GetTempFileName(), "InGame");
