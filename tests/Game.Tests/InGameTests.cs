@@ -301,6 +301,8 @@ public class InGameTests {
 		Go(g);
 		for (int t = 0; t < 60 && !Shown(g, Menu_ + "GoodJob"); t++) g.Wait(1f);
 		Assert.True(Shown(g, Menu_ + "GoodJob"));
+		g.Run("background", TextWriter.Null);
+		Assert.False(Shown(g, Menu_ + "Pause"));
 		Assert.Equal(Score.score.ToString(), Text(g, Menu_ + "GoodJob/txt_score"));
 		Assert.EndsWith(" " + Score.score, Text(g, Menu_ + "GoodJob/txt_bestScore"));
 		Assert.Equal((int)Score.score, Data.I.pref_bestScore[0, 0]);
@@ -339,13 +341,14 @@ public class InGameTests {
 
 	[Fact]
 	public void PauseResumeAndRetry() {
-		var g = Play(d => d.pref_sfxVolume.val = 0);
+		var g = Play();
 		Go(g);
 		var clock = PapierAMusique.I(PapierAMusique.Mode.Normal);
 		g.Tap(Hud + "TopBar/UIPause/btn_Pause");
 		Assert.True(Shown(g, Menu_ + "Pause"));
-		Assert.Equal(0, g.Get<Slider>(Menu_ + "Pause/SfxSlider").value);
+		g.Slide(Menu_ + "Pause/SfxSlider", 0); // the first move from the saved 1
 		Assert.True(Shown(g, Menu_ + "Pause/icn_soundOff"));
+		Assert.False(Shown(g, Menu_ + "Pause/icn_soundOn"));
 		g.Slide(Menu_ + "Pause/SfxSlider", 0.6f);
 		Assert.True(Shown(g, Menu_ + "Pause/icn_soundOn"));
 		Assert.False(Shown(g, Menu_ + "Pause/icn_soundOff"));
@@ -366,6 +369,7 @@ public class InGameTests {
 		g.Wait(3f);
 		Assert.True(Score.score > 0);
 		g.Run("background", TextWriter.Null); // the app leaves mid-level: paused
+		g.Run("foreground", TextWriter.Null); // and comes back still paused
 		Assert.True(Shown(g, Menu_ + "Pause"));
 		t0 = clock.time;
 		g.Wait(1f);
