@@ -383,8 +383,9 @@ public class InGameTests {
 
 	[Fact]
 	public void HudMirrorsWhenTheSideSettingChanges() {
-		var g = Play();
+		var g = Play(d => d.pref_sfxVolume.val = 0);
 		Go(g);
+		Assert.Equal(0, g.Get<Slider>(Menu_ + "Pause/SfxSlider").value); // the pause slider shows the saved volume
 		var bar = (RectTransform)g.Find(Hud + "WeaponsBar").transform;
 		Assert.Equal(Vector2.zero, bar.anchorMin);
 		Data.I.pref_uiMode.val = Data.ConfigUIMode.Droite;
