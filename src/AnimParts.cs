@@ -48,7 +48,7 @@ public class AnimParts : MonoBehaviour
         {
             // The apparition speed factor applies only during the apparition. Idle and disappear
             // run at speed 1.
-            return (_animIndex == -1) ? _apparitionSpeed : 1;
+            return (_animIndex == -1 && !_ending) ? _apparitionSpeed : 1;
         }
     }
 
@@ -114,8 +114,17 @@ public class AnimParts : MonoBehaviour
     {
         _onEnd = onEnd;
         float time = PapierAMusique.I(PapierAMusique.Mode.Normal).time;
+        AnimInfo current = GetCurrent();
+        // A sequence already played out (past its last idle, not looping) is hidden: it only calls
+        // back.
+        if (current == null)
+        {
+            if (onEnd != null)
+                onEnd();
+            return;
+        }
         // The disappear animation starts from the end values of the current animation.
-        _disapear.Start(time, GetCurrent());
+        _disapear.Start(time, current);
         _ending = true;
     }
     // Update is called once per frame

@@ -71,9 +71,9 @@ public partial class BulletWeaponScriptable : BulletWeaponScriptableROOT, IMarkE
 
         //recupere la liste des bullets spawn en cours de jeu
         if(spawn_ennemy){ spawn_ennemy.Collect(allBonusses, allWeapons, allEnnemis, allWaves); }
-        // eventWeapon is recursed into before it is added itself. A weapon chain that loops back
-        // on itself would recurse without end.
-        if(eventWeapon){
+        // eventWeapon adds itself as its Collect starts; one already gathered is not recursed
+        // into again, so a weapon chain that loops back on itself ends.
+        if(eventWeapon && !allWeapons.Contains(eventWeapon)){
             eventWeapon.Collect(allBonusses, allWeapons, allEnnemis, allWaves);
             SerialisationTools.CollectWeaponsRoot(eventWeapon, allWeapons);
         }

@@ -76,11 +76,11 @@ public class DailyGifts : MonoBehaviour
     {
         get
         {
-            // Reset when a day was skipped (a gap of 2 or more) or when all continuous gifts have
-            // been picked.
+            // Reset when a day was skipped (a gap of 2 or more) or, from the next day on, when the
+            // last continuous gift (pick nbr_continuous - 1) has been picked.
             return
             Today - Data.I.pref_last_day.val >= 2 ||
-            Data.I.pref_last_pick.val < nbr_continuous == false;
+            Data.I.pref_last_pick.val < nbr_continuous - 1 == false && Today > Data.I.pref_last_day.val;
         }
     }
 

@@ -244,8 +244,8 @@ public class EmitParticles : ScriptableObject
 
 
 	/// <summary>
-	/// Averages two curves sampled at `sampling` points and rescales b's time range onto a's. The
-	/// last sample falls before a's end, because the step divides by sampling+1.
+	/// Averages two curves sampled at `sampling` points and rescales b's time range onto a's, start
+	/// to start. The last sample falls before a's end, because the step divides by sampling+1.
 	/// </summary>
 	public static AnimationCurve Blend(AnimationCurve a, AnimationCurve b, int sampling = 15, float weight = 0.1f){
 		var keys = new Keyframe[sampling];
@@ -256,7 +256,7 @@ public class EmitParticles : ScriptableObject
 		var dt_b = bKeys[bKeys.Length - 1].time - bKeys[0].time;
 		// If curve a has a single key, dt_a is 0 and this division is infinite.
 		var dt_b_dt_a = dt_b / dt_a;
-		var c = dt_b - dt_a;
+		var c = bKeys[0].time - dt_b_dt_a * aKeys[0].time;
 		var dt = dt_a / (sampling + 1);
 
 		for(int i = 0; i < keys.Length; ++i)

@@ -113,15 +113,16 @@ public class EnnemyParam : ScriptableObject,ArmedI<IWeapon>,IEnnemyParam, IMarkE
 	public bool count_killed = true;
 	
 	public void Collect(List<BonusItem> allBonusses,List<BulletWeaponScriptableROOT> allWeapons,List<EnnemyParam> allEnnemis,List<EnnemyWaveRoot> allWaves){
+		// Checked before recursing into weapons and parts so an enemy reached again through them
+		// stops the recursion here.
+		if(allEnnemis.Contains(this)) return;
+		allEnnemis.Add(this);
 		SerialisationTools.CollectWeapon(Weapons, allBonusses, allWeapons, allEnnemis, allWaves);
 		// Throws if WeaponsDifficulty is null; the inspector normally serialises it as an empty
 		// array.
 		Array.ForEach(WeaponsDifficulty, (BulletWeaponMultiSeq w)=>{
 			SerialisationTools.CollectWeapon(w, allBonusses, allWeapons, allEnnemis, allWaves);
 		});
-		// Checked before recursing into parts so a part that refers back to this enemy stops the
-		// recursion here.
-		if(!allEnnemis.Contains(this)) allEnnemis.Add(this);
 		foreach(SubPart part in parts){
 			part.p.Collect(allBonusses, allWeapons, allEnnemis, allWaves);
 		}

@@ -80,10 +80,10 @@ public class EnnemyWaveWithCurve : EnnemyWave, IEnnemyWaveWithCurve
                 IList<IBulletWeaponScriptableROOT> all_weapons,
                 IEnnemyWaveRoot[] all_waves)
         {
-            // Weapons may be null, but WeaponsDifficulty is walked without a null check.
+            // Weapons and the WeaponsDifficulty slots may be null.
             if (Weapons != null)
                 ((WeaponFlat)Weapons).Complete(all_ennemis, all_bonusses, all_weapons, all_waves);
-            System.Array.ForEach(WeaponsDifficulty, x => ((WeaponFlat)x).Complete(
+            System.Array.ForEach(WeaponsDifficulty, x => ((WeaponFlat)x)?.Complete(
                  all_ennemis,
                  all_bonusses,
                  all_weapons,
@@ -207,8 +207,7 @@ public class EnnemyWaveWithCurve : EnnemyWave, IEnnemyWaveWithCurve
 
         /// <summary>
         /// Number of time ticks the phase curve takes at the current speed, for the given offset.
-        /// With no curve the result is 1. A speed of 0 divides by zero, and FloorToInt of the
-        /// resulting infinity or NaN does not give a meaningful tick count.
+        /// With no curve the result is 1; a speed of 0 never ends the trip.
         /// </summary>
         public int trip_duration(Vector2 dec) 
         {
@@ -218,7 +217,7 @@ public class EnnemyWaveWithCurve : EnnemyWave, IEnnemyWaveWithCurve
             float dt = Application.isPlaying ?
                      PapierAMusique.I(PapierAMusique.Mode.Freezable).timeTick
                      : 0.0390625f;
-            return this.curve == null ? 1 :
+            return this.curve == null ? 1 : speed == 0 ? int.MaxValue :
                 Mathf.FloorToInt(WaveCurve.to(this.curve, dec) / speed / dt);
         }
         public void MarkActiveEnnemies(bool[] buffer)

@@ -126,6 +126,7 @@ public class GoodJob:MonoBehaviour
     this.StopAllAnims();
   }
 
+  // A reward count stopped midway credits at once what its text still shows ("+N").
   private void StopAllAnims()
   {
     this.globalDelay=0f;
@@ -134,18 +135,21 @@ public class GoodJob:MonoBehaviour
     {
       this.StopCoroutine(this.ie_xp);
       this.ie_xp=null;
+      Data.I.pref_playerExp.val+=int.Parse(this.txt_xp.text.Substring(1));
     }
 
     if(this.ie_coins != null)
     {
       this.StopCoroutine(this.ie_coins);
       this.ie_coins=null;
+      Data.I.pref_coins.val+=int.Parse(this.txt_coins.text.Substring(1));
     }
 
     if(this.ie_crystals != null)
     {
       this.StopCoroutine(this.ie_crystals);
       this.ie_crystals=null;
+      Data.I.pref_crystals.val+=int.Parse(this.txt_crystals.text.Substring(1));
     }
 
     for(int i= 0; i < this.ie_medal.Length; i++)
@@ -225,7 +229,7 @@ public class GoodJob:MonoBehaviour
     if((!Data.I.pref_missionsDone[Data.I.pref_lastDifficulty.val,levelWorld,0])||this._test)
     {
       aCoins+=((this.giftItems[0].itemConfig.itemType==RouletteShop.ItemType.Coins)? this.giftItems[0].itemConfig.itemAmount:0);
-      aXp=restartXp+((this.giftItems[0].itemConfig.itemType==RouletteShop.ItemType.Exp)? this.giftItems[0].itemConfig.itemAmount:0);
+      aXp+=restartXp+((this.giftItems[0].itemConfig.itemType==RouletteShop.ItemType.Exp)? this.giftItems[0].itemConfig.itemAmount:0);
       aCrystals+=((this.giftItems[0].itemConfig.itemType==RouletteShop.ItemType.Crystals)? this.giftItems[0].itemConfig.itemAmount:0);
       this.haveSpecialReward[0]=GoodJob.IsSpecial(this.giftItems[0].itemConfig.itemType);
       if(this.globalDelay == 0f)
@@ -402,6 +406,7 @@ public class GoodJob:MonoBehaviour
               indexVaisseau=i;
               break;
             case RouletteShop.ItemType.ActivWeapon:
+            case RouletteShop.ItemType.PassivWeapon:
               indexArme=i;
               break;
             case RouletteShop.ItemType.Avatar:

@@ -72,7 +72,7 @@ public class HelpItems : MonoBehaviour
     void OnEnable () {
         Data.I.pref_coins.onchange += UpdateFirstBtn;
     }
-    void OnDestroy () {
+    void OnDisable () {
         if (Data.I) {
             Data.I.pref_coins.onchange -= UpdateFirstBtn;
         }

@@ -95,10 +95,9 @@ public class InGameButton : MonoBehaviour, IPointerDownHandler {
     }
 
     public void OnPointerDown(PointerEventData eventData) {
-        // Multi-touch presses and presses too near the ship are ignored. advBtn is read without a
-        // null check here.
+        // Multi-touch presses and presses too near the ship are ignored.
         if (Input.touchCount <= 1 && curDistance > minDistanceAlpha) {
-            if (advBtn.ui == null || !advBtn.ui.inAnim) {
+            if (advBtn == null || advBtn.ui == null || !advBtn.ui.inAnim) {
                 isOnClick = true;
             }
         }

@@ -322,11 +322,10 @@ public class LevelSelector : MonoBehaviour
         {
             newContentPosY = 0;
         }
-        // If the content is shorter than the canvas, this lower limit is positive and overrides
-        // the 0 clamp above.
+        // If the content is shorter than the canvas, it stays at the top.
         if(newContentPosY < -(contentHeight - canvasHeight))
         {
-            newContentPosY = -(contentHeight - canvasHeight);
+            newContentPosY = Mathf.Min(0, -(contentHeight - canvasHeight));
         }
 
         levelsScrollRect.content.anchoredPosition = new Vector2(levelsScrollRect.content.localPosition.x, newContentPosY);

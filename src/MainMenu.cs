@@ -1104,12 +1104,14 @@ public class MainMenu : MonoBehaviour
     {
         SelectCard sc = currentCardSelected.GetComponentInChildren<SelectCard>();
         bool isMax = Data.GetItemTiers(sc.weaponType, sc.itemID) >= Data.maxTransfoItem;
-        // Runs on every crystal change while the popup is open. It rechecks only affordability and
-        // the missing-card state, using the nbCardsToBuy array from the last Update_BuyCardPopup.
+        // Runs on every crystal change while the popup is open. It rechecks affordability, the
+        // missing-card state and the overshoot, using the nbCardsToBuy array from the last
+        // Update_BuyCardPopup.
         for (int i = 0; i < nbCardsToBuy.Length; ++i)
         {
             int price = isMax ? 0 : GetCardPrice(i);
             btn_buyCard[i].interactable = buyCard_currentNbCard < buyCard_targetNbCard
+                                            && nbCardsToBuy[i] <= buyCard_targetNbCard - buyCard_currentNbCard
                                             && Data.I.pref_crystals.val >= price
                                             && (!isMax);
         }

@@ -562,7 +562,8 @@ public class Player : MonoBehaviour, FXShooter
     {
         get
         {
-            if (lazers_ == null)
+            // Rebuilt when a laser was destroyed or added since the last read.
+            if (lazers_ == null || Array.Exists(lazers_, l => !l) || lazers_.Length != extendedWeaponsContainer.transform.childCount)
             {
                 List<GameObject> ls = new List<GameObject>();
                 // Children are collected directly so that inactive lasers are kept, since the list

@@ -56,15 +56,13 @@ public class PubInfo : MonoBehaviour {
 		case AdUserPos.TOP:
 		case AdUserPos.BOTTOM:
 			// An ad on one edge gets one margin on that axis; a centered ad gets a margin on both
-			// sides.
-			height += adsSprite.margin;
+			// sides. The margin is in canvas units, so it is scaled to pixels like the size.
+			height += adsSprite.margin * scaleFactorApparition;
 			break;
 		case AdUserPos.LEFT:
 		case AdUserPos.RIGHT:
 		case AdUserPos.CENTER:
-			// Margin is added in canvas units to a pixel value, so it is scaled down along with
-			// the size below.
-			height += adsSprite.margin * 2;
+			height += adsSprite.margin * 2 * scaleFactorApparition;
 			break;
 		}
 
@@ -75,12 +73,12 @@ public class PubInfo : MonoBehaviour {
 		case AdUserPos.BOTTOMRIGHT:
 		case AdUserPos.LEFT:
 		case AdUserPos.RIGHT:
-			width += adsSprite.margin;
+			width += adsSprite.margin * scaleFactorApparition;
 			break;
 		case AdUserPos.TOP:
 		case AdUserPos.BOTTOM:
 		case AdUserPos.CENTER:
-			width += adsSprite.margin * 2;
+			width += adsSprite.margin * 2 * scaleFactorApparition;
 			break;
 		}
 		//End of margin

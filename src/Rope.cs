@@ -108,10 +108,9 @@ public class Rope : MaskableGraphic
 
     Vector4 GetDrawingDimensions()
     {
-        // With no sprite, spriteW and spriteH are 0, so these divisions by zero produce non-finite
-        // values.
+        // With no sprite, a unit size with no padding gives the whole rect.
         Vector4 p = s == null ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetPadding(s);
-        Vector2 size = s == null ? Vector2.zero : new Vector2(s.rect.width, s.rect.height);
+        Vector2 size = s == null ? Vector2.one : new Vector2(s.rect.width, s.rect.height);
 
         var r = GetPixelAdjustedRect();
         int spriteW = Mathf.RoundToInt(size.x);

@@ -49,6 +49,7 @@ public class SelectCard : MonoBehaviour
 
     //Laser
     public Transform laserHolder;
+    private int laserItemID = -1;
 
     //Other
     public GameObject gauge;
@@ -143,10 +144,13 @@ public class SelectCard : MonoBehaviour
                 else
                 {
                     int tier = Data.GetItemTiers(weaponType, itemID) + (showNextTransfo ? 1 : 0);
-                    // Laser prefabs, one per tier, are instantiated only once; later calls just
-                    // toggle which child is visible.
-                    if (laserHolder.childCount == 0 && tier >= 0)
+                    // Laser prefabs, one per tier, are instantiated once per laser weapon; later
+                    // calls for the same weapon just toggle which child is visible.
+                    if ((laserHolder.childCount == 0 || laserItemID != itemID) && tier >= 0)
                     {
+                        for (int i = laserHolder.childCount - 1; i >= 0; i--)
+                            DestroyImmediate(laserHolder.GetChild(i).gameObject);
+                        laserItemID = itemID;
                         for (int i = 0; i < GameLib.I.l_weapons[itemID].tiersLaser.Count; i++)
                         {
                             GameObject go = (GameObject)Instantiate(GameLib.I.l_weapons[itemID].tiersLaser[i], Vector3.zero, Quaternion.identity);

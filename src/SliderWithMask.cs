@@ -142,13 +142,13 @@ public class SliderWithMask : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         float lockValue_x = 0;
         float lockValue_y = 1f;
 
-        // Finds the highest lock end and lowest lock start inside 0 to 1, bounding the usable
-        // range for the arrows.
+        // Finds the highest lock end below the value and the lowest lock start above it, bounding
+        // the usable range around the value for the arrows.
         for (int i = 0; i < lockValues.Count; i++)
         {
-            if (lockValues[i].y > lockValue_x && lockValues[i].y <= 1)
+            if (lockValues[i].y > lockValue_x && lockValues[i].y <= slider.value)
                 lockValue_x = lockValues[i].y;
-            if (lockValues[i].x < lockValue_y && lockValues[i].x >= 0)
+            if (lockValues[i].x < lockValue_y && lockValues[i].x >= slider.value)
                 lockValue_y = lockValues[i].x;
         }
 

@@ -34,8 +34,8 @@ public class SoundGestion
 
     public void Stop()
     {
-        // Only clips known to be playing are stopped. The start clip is not stopped, and its
-        // callback can still start the loop.
+        // Stopping the start clip also drops its callback, so the loop does not start after.
+        SoundEventManager.I.StopLoopNow(_start);
         if (_isInLoop)
             SoundEventManager.I.StopLoopNow(_loop);
         if (_ending)

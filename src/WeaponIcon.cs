@@ -27,7 +27,8 @@ public class WeaponIcon : WeaponIconBase
 
         // Sized to the full spawn-config table, so a bulletsIndex maps straight to a slot; unused
         // slots stay null.
-        configs = new ConfigIngame.BulletSpawnerConfig[ConfigLevelSelector.I.playersBulletSpawnConfig.Length];
+        configs = new ConfigIngame.BulletSpawnerConfig[ConfigLevelSelector.I != null ?
+            ConfigLevelSelector.I.playersBulletSpawnConfig.Length : ConfigIngame.I.playersBulletSpawnConfig.Length];
 
         int l = seq0.ItemsLength;
         for (int i = 0; i < l; i++)

@@ -97,9 +97,8 @@ public class WeaponStaticIcon : WeaponIconBase {
                 }
             }
             // With fewer than three bullets on screen during the last 5 steps, the run is extended
-            // by 5, and that repeats until the pattern shows. A pattern that never shows would
-            // loop without end.
-            if( (i_in < 3) && (k - j < 5) )
+            // by 5, and that repeats until the pattern shows, for 10 seconds (240 steps) at most.
+            if( (i_in < 3) && (k - j < 5) && k < 240 )
                 k+= 5;
         }
 

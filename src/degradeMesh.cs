@@ -102,7 +102,8 @@ public class degradeMesh : MonoBehaviour {
             dmr.init(this);
 
             material = new Material(MaterialSharing.get(MeshShader));
-            material.mainTexture = s.texture;
+            if (s != null)
+                material.mainTexture = s.texture;
             dmr.mr.material = material;
         }
     }
@@ -178,13 +179,13 @@ public class degradeMesh : MonoBehaviour {
         private Vector4 GetDrawingDimensions()
         {
             var padding = dm.s == null ? Vector4.zero : DataUtility.GetPadding(dm.s);
-            var size = dm.s == null ? Vector2.zero : new Vector2(dm.s.rect.width, dm.s.rect.height);
+            var size = dm.s == null ? Vector2.one : new Vector2(dm.s.rect.width, dm.s.rect.height);
 
             Rect r = GetPixelAdjustedRect();
             int spriteW = Mathf.RoundToInt(size.x);
             int spriteH = Mathf.RoundToInt(size.y);
 
-            // Sprite padding as fractions of the sprite size; with no sprite these divide by zero.
+            // Sprite padding as fractions of the sprite size; with no sprite, the whole rect.
             Vector4 drawingDims = new Vector4(
                 padding.x / spriteW,
                 padding.y / spriteH,

@@ -100,7 +100,7 @@ public class plasmaSize : PlayerComponent {
 			botFX.gameObject.SetActive( true );
 			return;
 		}
-		if( !( ConfigIngame.I || GameLib.I ) ) {
+		if( !( ConfigIngame.I && GameLib.I ) ) {
 			return;
 		}
 

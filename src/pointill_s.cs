@@ -30,13 +30,13 @@ public class pointillés : MaskableGraphic {
 	[Range(-1f,1f)]
 	public float decalage;
 	/// <summary>
-	/// Throws when sprite is null, even though the mesh code allows a null sprite.
+	/// The white texture when there is no sprite, which the mesh code allows.
 	/// </summary>
 	public override Texture mainTexture
 	{
 		get
 		{
-			return sprite.texture;
+			return sprite == null ? s_WhiteTexture : sprite.texture;
 		}
 	}
 	public RectTransform me
@@ -174,13 +174,13 @@ public class pointillés : MaskableGraphic {
 			n = fillLine(size, n, v, uv, roads[i].from, roads[i].to, toFill, roads[i].curve);
 	}
 	/// <summary>
-	/// Maps the sprite padding into the pixel-adjusted rect. With a null sprite, spriteW is 0 and
-	/// the divisions are not finite.
+	/// Maps the sprite padding into the pixel-adjusted rect. With a null sprite, the unit size with
+	/// no padding gives the whole rect.
 	/// </summary>
 	Vector4 GetDrawingDimensions()
 	{
 		var padding = sprite == null ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetPadding(sprite);
-		var size = sprite == null ? Vector2.zero : new Vector2(sprite.rect.width, sprite.rect.height);
+		var size = sprite == null ? Vector2.one : new Vector2(sprite.rect.width, sprite.rect.height);
 		var r = GetPixelAdjustedRect();
 		int spriteW = Mathf.RoundToInt(size.x);
 		int spriteH = Mathf.RoundToInt(size.y);

@@ -84,7 +84,7 @@ public class pointillésBase : MaskableGraphic
 	Vector4 GetDrawingDimensions()
 	{
 		var padding = s == null ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetPadding(s);
-		var size = s == null ? Vector2.zero : new Vector2(s.rect.width, s.rect.height);
+		var size = s == null ? Vector2.one : new Vector2(s.rect.width, s.rect.height);
 		var r = GetPixelAdjustedRect();
 		int spriteW = Mathf.RoundToInt(size.x);
 		int spriteH = Mathf.RoundToInt(size.y);

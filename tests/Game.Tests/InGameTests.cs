@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -332,7 +334,12 @@ public class InGameTests {
 		}
 		Assert.True(Shown(g, Menu_ + "GoodJob"));
 		Assert.True(Data.I.pref_missionsDone[0, Data.nbLevels - 1, 0]);
+		// the counts still running are credited in full when the screen is left
+		int coins = Data.I.pref_coins.val + int.Parse(Text(g, Menu_ + "GoodJob/Rewards/txt_coins").Substring(1));
+		int xp = Data.I.pref_playerExp.val + int.Parse(Text(g, Menu_ + "GoodJob/Rewards/txt_xp").Substring(1));
 		g.Tap(Menu_ + "GoodJob/btn_Next");
+		Assert.Equal(coins, Data.I.pref_coins.val);
+		Assert.Equal(xp, Data.I.pref_playerExp.val);
 		Assert.True(Shown(g, Menu_ + "EndScreen"));
 		Assert.False(Shown(g, Menu_ + "GoodJob"));
 		g.Tap(Menu_ + "EndScreen/btn_Close");
@@ -379,6 +386,10 @@ public class InGameTests {
 		Assert.False(Shown(g, Menu_ + "Pause"));
 		Assert.True(Shown(g, Hold));
 		Assert.Equal(0, Score.score);
+		// the help items, shown again, watch the coins once
+		Assert.True(Shown(g, Menu_ + "HelpItems"));
+		var watchers = (Delegate)Field(typeof(PlayerPreferenceTransaction), "onchange").GetValue(Data.I.pref_coins);
+		Assert.Single(watchers.GetInvocationList(), h => h.Target is HelpItems);
 	}
 
 	[Fact]
@@ -441,6 +452,8 @@ public class InGameTests {
 		Assert.Equal(1000, Life(far));
 		var beam = (RectTransform)Player.Current.currentLaser.transform;
 		Assert.True(beam.sizeDelta.y < 0.2f * Screen.height);
+		Player laserShip = Player.Current;
+		Assert.Equal(new[] { beam.gameObject }, laserShip.lazers);
 
 		g.Tap(Hud + "WeaponsBar/btn_SwitchShip");
 		g.Drag(540, 960);
@@ -449,6 +462,11 @@ public class InGameTests {
 		g.Wait(1f);
 		Assert.True(Shots(2) > 0); // the shells
 		Assert.True(Shots(0) >= 6); // a shell's burst
+
+		// the lasers that rage switches follow the ship's new laser
+		laserShip.Reset();
+		g.Step();
+		Assert.Equal(new[] { laserShip.currentLaser.gameObject }, laserShip.lazers);
 	}
 
 	[Fact]
@@ -480,6 +498,50 @@ public class InGameTests {
 			g.Wait(2f);
 			Assert.False(GlobalWeapons.I.overrideWeapon); // the ship's own weapon is back
 		}
+	}
+
+	[Fact]
+	public void AnOverrideItemEndsAfterWingsThatDoNotLoop_AndItsSoundStopsForGood() {
+		var g = Play(d => { d.pref_configActif[0] = 4; d.pref_tiersActif[4] = 0; }); // the rain
+		Go(g);
+		foreach (AnimParts wing in (AnimParts[])Field(typeof(GlobalWeapons), "_wings").GetValue(GlobalWeapons.I))
+			Field(typeof(AnimParts), "_loop").SetValue(wing, false); // the wings hide after one idle
+		g.Tap(Hud + "WeaponsBar/btn_" + InGameScene.ItemNames[4]);
+		g.Wait(3f);
+		Assert.False(GlobalWeapons.I.overrideWeapon);
+
+		// a sound stopped during its start clip does not go on to its loop
+		var sound = new SoundGestion();
+		Field(typeof(SoundGestion), "_start").SetValue(sound, new RefAudioClip(Content.SoundPath("EarnMedal")));
+		Field(typeof(SoundGestion), "_loop").SetValue(sound, new RefAudioClip(Content.SoundPath("MegaBomb")));
+		sound.Start();
+		g.Wait(0.5f);
+		sound.Stop();
+		g.Wait(2f);
+		Assert.DoesNotContain(SoundEventManager.I.playing, p => p.clip.path == Content.SoundPath("MegaBomb"));
+	}
+
+	static FieldInfo Field(Type type, string name) {
+		return type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+	}
+
+	[Fact]
+	public void AButtonWithoutAdvancedButtonTakesAPress_AndALiveWeaponPreviewPlays() {
+		var g = Play();
+		Go(g);
+		GameObject plain = SceneKit.Ui("Plain", g.Find(Hud + "WeaponsBar").transform);
+		plain.SetActive(false);
+		var button = plain.AddComponent<InGameButton>();
+		button.canvas = (RectTransform)g.Find("Canvas").transform;
+		plain.SetActive(true);
+		button.OnPointerDown(null);
+		Assert.True(button.isOnClick);
+
+		WeaponIcon icon = UnityEngine.Object.Instantiate(Menu.I.topUI.giftsParam.prefab_shopItem.cardPrefab.weaponIcon, g.Find("Canvas/Board").transform);
+		icon.weaponIndex = 1;
+		icon.gameObject.SetActive(true);
+		g.Wait(1f);
+		Assert.True(icon.GetComponentsInChildren<Bullets>().Sum(b => b.count) > 0);
 	}
 
 	[Fact]

@@ -53,6 +53,42 @@ public class LevelFormatTests {
 	}
 
 	[Fact]
+	public void ALevelWhoseLinksLoopBackOrLeaveADifficultySlotEmptyExportsAndReadsBack() {
+		Engine.Reset();
+		Content.Ensure();
+		var source = (EnnemyWaveWithCurve)((EnnemyWaveMultiSeq)GameLib.I.levels_res[0]).sequences[0].items[0];
+		var shot = UnityEngine.Object.Instantiate((BulletWeaponScriptable)GameLib.I.l_weapons[0].tiers[0].seqs.sequences[0].items[0]);
+		shot.eventWeapon = shot; // a burst of the shot itself
+		var shots = ScriptableObject.CreateInstance<BulletWeaponSeqScriptable>();
+		shots.items = new BulletWeaponScriptableROOT[] { shot };
+		var weapon = ScriptableObject.CreateInstance<BulletWeaponMultiSeq>();
+		weapon.sequences = new[] { Once(shots) };
+		EnnemyParam ennemy = UnityEngine.Object.Instantiate(source.ennemy);
+		ennemy.Weapons = weapon;
+		ennemy.parts = new[] { new EnnemyParam.SubPart { p = ennemy } }; // a part that is the enemy itself
+		EnnemyWaveWithCurve wave = UnityEngine.Object.Instantiate(source);
+		wave.ennemy = ennemy;
+		wave.phases = new[] { new EnnemyWaveWithCurve.Phase { curve = source.phases[0].curve, speed = 0.25f, WeaponsDifficulty = new BulletWeaponMultiSeq[1] } };
+		var level = UnityEngine.Object.Instantiate((EnnemyWaveMultiSeq)GameLib.I.levels_res[0]);
+		var waves = ScriptableObject.CreateInstance<EnnemyWaveSeq>();
+		waves.items = new EnnemyWaveRoot[] { wave };
+		level.sequences = new[] { Once(waves) };
+
+		byte[] b = LevelExporter.Export(level);
+		IEnnemyWaveWithCurve flat = (IEnnemyWaveWithCurve)new EnnemyWaveMultiSeqFlat(new WimpNet.NetStream(b, 0, b.Length)).sequences[0][0];
+		Assert.Same(flat.ennemy, flat.ennemy.part(0).p);
+		var flatShot = (IBulletWeaponScriptable)flat.ennemy.Weapons[0].getItem(0);
+		Assert.Same(flatShot, flatShot.eventWeapon);
+		Assert.Null(flat.GetPhase(0).WeaponsDifficulty(0));
+	}
+
+	/// <summary>The sequence plays each of its items once (a run length of 1).</summary>
+	static T Once<T>(T seq) where T : SequenceScriptableObjectEI {
+		seq.GetType().BaseType.GetField("length", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(seq, new[] { 1 });
+		return seq;
+	}
+
+	[Fact]
 	public void ASequenceMapsShotsToItemsByItsRunLengthsAndAZeroRunIsAnError() {
 		Engine.Reset();
 		Content.Ensure();

@@ -175,6 +175,45 @@ public class MenuTests {
 		Assert.True(live.GetComponentsInChildren<Bullets>().Sum(b => b.count) > 0);
 	}
 
+	[Fact]
+	public void WeaponPreviews_ShowASecondLaser_StopOnAPatternThatNeverShows_AndKeepALooseLaserIdle() {
+		var p = Start();
+		p.Tap("Slot_Main1/Card");
+		SelectCard card = GridCard(p, Content.LaserShip).GetComponent<SelectCard>();
+		GameObject laser = GameLib.I.l_weapons[Content.LaserShip].tiersLaser[0];
+		GameLib.WeaponEntry ship3 = GameLib.I.l_weapons[3];
+		GameLib.WeaponEntry ship0 = GameLib.I.l_weapons[0];
+		try {
+			// ship 3 made a second laser ship: the card that showed the first now shows its laser
+			GameObject other = UnityEngine.Object.Instantiate(laser, laser.transform.parent);
+			other.name = "OtherLaser";
+			GameLib.I.l_weapons[3] = new GameLib.WeaponEntry { tiersLaser = { other } };
+			Data.I.pref_tiersShip[3] = 0;
+			card.UpdateState(Data.WeaponType.Ship, 3);
+			Assert.Equal("OtherLaser(Clone)", card.laserHolder.GetChild(0).name);
+
+			// ship 0's shots made empty: the frozen preview gives up instead of waiting for them
+			var seqs = UnityEngine.Object.Instantiate(ship0.tiers[0].seqs);
+			seqs.sequences = new[] { UnityEngine.Object.Instantiate(seqs.sequences[0]) };
+			seqs.sequences[0].items = seqs.sequences[0].items.Select(i => {
+				var shot = (BulletWeaponScriptable)UnityEngine.Object.Instantiate(i);
+				shot.n = 0;
+				return (BulletWeaponScriptableROOT)shot;
+			}).ToArray();
+			GameLib.I.l_weapons[0] = new GameLib.WeaponEntry { tiers = { new Player.BulletShotData { seqs = seqs } } };
+			WeaponStaticIcon still = GridCard(p, 0).GetComponentInChildren<WeaponStaticIcon>();
+			Assert.True(System.Threading.Tasks.Task.Run(() => still.Reset()).Wait(10000));
+		} finally {
+			GameLib.I.l_weapons[3] = ship3;
+			GameLib.I.l_weapons[0] = ship0;
+		}
+
+		// a ship laser outside a level has no enemies to cut and waits
+		UnityEngine.Object.Instantiate(laser, p.Find("Canvas").transform).SetActive(true);
+		p.Step(2);
+		Assert.Null(Engine.lastException);
+	}
+
 	// ---- pages, home, quit
 
 	[Fact]
@@ -209,6 +248,13 @@ public class MenuTests {
 		Assert.Equal("LevelSelector", SceneManager.GetActiveScene().name);
 		Assert.True(Active(p, "Strip/Configs"));
 		Assert.False(Active(p, "LevelSelector/Space"));
+
+		// the bottom banner with a margin of 10 canvas units, on a canvas scaled by 2
+		PluginProps.AdsSprite ads = MainMenu.I.scrollMenus.adsSprite;
+		ads.canvas.GetComponent<CanvasScaler>().referenceResolution = new Vector2(540, 960);
+		float banner = PubInfo.GetPubSize(ads).y;
+		ads.margin = 10;
+		Assert.Equal(banner + 10, PubInfo.GetPubSize(ads).y, 3);
 	}
 
 	[Fact]
@@ -468,6 +514,17 @@ public class MenuTests {
 		Data.I.pref_last_day.val = dg.Today - 2;
 		p.Slide("BotSlider/slider", 0f);
 		Assert.Equal(-1, Data.I.pref_last_pick.val);
+		Assert.True(Active(p, "DailyGift/Gift1/current"));
+
+		// the ninth and last gift, claimed today: the board starts over the next day
+		Data.I.pref_last_pick.val = 8;
+		Data.I.pref_last_day.val = dg.Today;
+		p.Slide("BotSlider/slider", 0.5f);
+		p.Slide("BotSlider/slider", 0f);
+		Assert.Equal(8, Data.I.pref_last_pick.val);
+		Data.I.pref_last_day.val = dg.Today - 1;
+		p.Slide("BotSlider/slider", 0.5f);
+		p.Slide("BotSlider/slider", 0f);
 		Assert.True(Active(p, "DailyGift/Gift1/current"));
 	}
 

@@ -222,6 +222,69 @@ namespace Game.Tests {
 			}
 		}
 
+		// With no sprite, the rope, the dotted paths and the gradient draw over their whole rect (the
+		// dotted path on the white texture), and a mesh gradient still gets its material.
+		[Fact]
+		public void GraphicsWithNoSprite_DrawOverTheirRect() {
+			Fresh();
+			GameObject root = SceneKit.Root("Ui");
+			RectTransform a = (RectTransform)SceneKit.Ui("a", root.transform).transform, b = (RectTransform)SceneKit.Ui("b", root.transform).transform;
+			b.anchoredPosition = new Vector2(300, 200);
+			var rope = SceneKit.Ui<Rope>("rope", root.transform);
+			rope.from = new List<RectTransform> { a };
+			rope.to = new List<RectTransform> { b };
+			var hops = SceneKit.Ui<pointillésBase>("hops", root.transform);
+			hops.from = rope.from;
+			hops.to = rope.to;
+			var dots = SceneKit.Ui<pointillés>("dots", root.transform);
+			dots.roads = new List<pointillés.Road> { new pointillés.Road { from = a, to = b } };
+			dots.lockAt = 1;
+			var gradient = SceneKit.Ui("gradient", root.transform).AddComponent<degradeMesh>();
+			gradient.UI = true;
+			gradient.UIshader = Shader.Find("UI/Default");
+			SceneKit.Ui("Meshes", root.transform).tag = "MeshContainer";
+			new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+			var sky = SceneKit.Ui("sky", root.transform).AddComponent<degradeMesh>();
+			sky.MeshShader = Shader.Find("UI/Default");
+			SceneKit.Fill(root);
+			rope.s = hops.s = dots.sprite = gradient.s = sky.s = null;
+			root.SetActive(true);
+			Frames(1);
+
+			Assert.Null(Engine.lastException);
+			Assert.NotNull(dots.mainTexture);
+			foreach (Graphic g in root.GetComponentsInChildren<Graphic>()) {
+				Assert.NotEmpty(g.canvasMesh.vertices);
+				foreach (Vector3 v in g.canvasMesh.vertices) Assert.False(float.IsNaN(v.x) || float.IsInfinity(v.x));
+			}
+		}
+
+		// Blending a curve over 1 s with one over 2 s maps b start to start: b(t) = t gives
+		// (0 + 2t) / 2 = t.
+		[Fact]
+		public void CurveBlend_MapsTheSecondCurveStartToStart() {
+			AnimationCurve blend = EmitParticles.Blend(AnimationCurve.Linear(0, 0, 1, 0), AnimationCurve.Linear(0, 0, 2, 2));
+			foreach (Keyframe k in blend.keys) Assert.Equal(k.time, k.value, 3);
+		}
+
+		// A tab slider of 5 stops whose stops 2 and 3 are locked (the weapon tabs with no active
+		// weapon owned): on stop 1 the left arrow shows, since stop 0 is open.
+		[Fact]
+		public void TabSlider_ArrowsFadeOnlyAtTheLockOnTheirSide() {
+			Fresh();
+			GameObject root = SceneKit.Root("Tabs");
+			var tabs = root.AddComponent<SliderWithMask>();
+			tabs.nbPos = 5;
+			tabs.slider = SceneKit.Ui<Slider>("slider", root.transform);
+			tabs.arrowLeft = SceneKit.Ui<Image>("arrowLeft", root.transform).rectTransform;
+			tabs.arrowRight = SceneKit.Ui<Image>("arrowRight", root.transform).rectTransform;
+			tabs.lockValues.Add(new Vector2(0.5f, 0.9999f));
+			SceneKit.Fill(root);
+			root.SetActive(true);
+			tabs.SetPositionID(1);
+			Assert.Equal(1f, tabs.arrowLeft.GetComponent<Image>().color.a);
+		}
+
 		static int Arriving() {
 			int n = 0;
 			foreach (SoundEventManager.Sound s in SoundEventManager.I.playing)
