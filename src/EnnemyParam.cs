@@ -173,7 +173,7 @@ public class EnnemyParam : ScriptableObject,ArmedI<IWeapon>,IEnnemyParam, IMarkE
 		public void Write(
 			WimpNet.NetStream stream,
 			List<EnnemyParam> all_ennemis ,
-			List<BonusItem> all_all_bonusses,
+			List<BonusItem> all_bonusses,
 			List<BulletWeaponScriptableROOT> all_weapons
 		){
 			// Field order is what FlatPart's stream constructor reads back.
