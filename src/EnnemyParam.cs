@@ -323,7 +323,7 @@ public class EnnemyParam : ScriptableObject,ArmedI<IWeapon>,IEnnemyParam, IMarkE
 		}
 		IEnnemyParam ISubPart.p {
 			get {
-				return (IEnnemyParam)p;
+				return p;
 			}
 		}
 		float ISubPart.angular {
