@@ -53,8 +53,7 @@ public class StackPool<T> where T : class
     {
         for (int i = 0; i < size; ++i)
         {
-            var t = _constructor();
-            _availables.Push(t);
+            _availables.Push(_constructor());
         }
     }
 }
