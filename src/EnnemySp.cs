@@ -69,8 +69,6 @@ public class EnnemySp : MonoBehaviour {
     public void LoadLevel(int lvl) {
         Preload.SetActive(true);
 
-        var dt = System.DateTime.Now;
-
         // Cleared first so nothing reads the previous level while the asset loads asynchronously.
         Level = null;
         ResLoader.I.WithRes<TextAsset>(GameLib.I.levels_flat_res[lvl].res, (TextAsset level0) => {
