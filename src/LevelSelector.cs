@@ -273,8 +273,8 @@ public class LevelSelector : MonoBehaviour
             // Each world holds Data.levelsPerWorld levels; the last one in a world is the boss.
             // For example, with 5 per world, index 9 is world 1, level 4, which is a boss.
             levels[i].isBoosLevel = i % Data.levelsPerWorld == Data.levelsPerWorld - 1;
-            levels[i].levelID = (int)((i) % Data.levelsPerWorld);
-            levels[i].planetID = (int)((i) / Data.levelsPerWorld);
+            levels[i].levelID = i % Data.levelsPerWorld;
+            levels[i].planetID = i / Data.levelsPerWorld;
 
             levels[i].GetComponent<AdvancedButton>().ui = MainMenu.I.ui;
 

@@ -483,7 +483,7 @@ public class MainMenu : MonoBehaviour
                 canAUpgrade = true;
             }
 
-            GameObject card = (GameObject)Instantiate(prefab_card, Vector3.zero, Quaternion.identity);
+            GameObject card = Instantiate(prefab_card, Vector3.zero, Quaternion.identity);
             SelectCard s = card.GetComponent<SelectCard>();
             s.isPrevisu = false;
             s.isStaticPrevisu = true;

@@ -153,7 +153,7 @@ public class SelectCard : MonoBehaviour
                         laserItemID = itemID;
                         for (int i = 0; i < GameLib.I.l_weapons[itemID].tiersLaser.Count; i++)
                         {
-                            GameObject go = (GameObject)Instantiate(GameLib.I.l_weapons[itemID].tiersLaser[i], Vector3.zero, Quaternion.identity);
+                            GameObject go = Instantiate(GameLib.I.l_weapons[itemID].tiersLaser[i], Vector3.zero, Quaternion.identity);
                             go.transform.SetParent(laserHolder);
                             go.transform.localPosition = Vector3.zero;
                             go.transform.localScale = Vector3.one;

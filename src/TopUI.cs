@@ -156,7 +156,7 @@ public class TopUI : MonoBehaviour {
 		if (first) {
 			currentAvatar.sprite = Data.I.Lib.GetAvatar(Data.I.pref_currentAvatar.val);
 			for (int i = 0; i < Data.I.Lib.l_avatars.Length; ++i) {
-				GameObject item = Instantiate(prefab_avatar, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject item = Instantiate(prefab_avatar, Vector3.zero, Quaternion.identity);
 				SelectAvatar select = item.GetComponent<SelectAvatar>();
 				item.transform.SetParent(gridSelector);
 				item.transform.localScale = Vector3.one;

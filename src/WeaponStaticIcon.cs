@@ -39,7 +39,7 @@ public class WeaponStaticIcon : WeaponIconBase {
         for( int k = 0 ; k < st.seqs.Count ; ++k ) {
             var s = st.seqs[k];
             for ( int k2 = 0 ; k2 < s.ItemsLength ; ++k2 ) {
-                var item = s.getItem(k2) as IBulletWeaponScriptableROOT;
+                var item = s.getItem(k2);
                 int nb = s.Length[k2];
                 if(item is IBulletWeaponScriptable) {
                     IBulletWeaponScriptable isr = item as IBulletWeaponScriptable;
