@@ -88,13 +88,13 @@ public class LevelSelector : MonoBehaviour
         // returning from a scene.
         pan_door.GetComponent<Pan>().DontPlayFirstEnable = true;
 
-        var tuti = pan_TopUI.GetComponent<Pan>();
-        tuti.DontPlayFirstEnable = true;
-        for (int i = 0; i < tuti.anim.Count; i++)
+        var topUI = pan_TopUI.GetComponent<Pan>();
+        topUI.DontPlayFirstEnable = true;
+        for (int i = 0; i < topUI.anim.Count; i++)
         {
-            if(tuti.anim[i].mode == Pan.Transition.Disable)
+            if(topUI.anim[i].mode == Pan.Transition.Disable)
             {
-                tuti.anim[i].toDisable.SetActive(true);
+                topUI.anim[i].toDisable.SetActive(true);
             }
         }
 

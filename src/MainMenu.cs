@@ -645,8 +645,8 @@ public class MainMenu : MonoBehaviour
             // Example: 7 ships at 3 per row gives 3 rows. The height is 3 cells + 2 spacings + top
             // and bottom padding.
             int numberOfRows = Mathf.CeilToInt((float)Data.nbShips / nbTilePerColumn);
-            float total_height1 = cardsGrid.cellSize.y * numberOfRows + cardsGrid.spacing.y * (numberOfRows - 1) + cardsGrid.padding.top + cardsGrid.padding.bottom;
-            cardsGrid_rect.sizeDelta = new Vector2(cardsGrid_rect.sizeDelta.x, total_height1);
+            float total_height = cardsGrid.cellSize.y * numberOfRows + cardsGrid.spacing.y * (numberOfRows - 1) + cardsGrid.padding.top + cardsGrid.padding.bottom;
+            cardsGrid_rect.sizeDelta = new Vector2(cardsGrid_rect.sizeDelta.x, total_height);
 
             cross_haloShip.SetActive(true);
             cross_haloActif.SetActive(false);

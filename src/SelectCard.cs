@@ -324,7 +324,7 @@ public class SelectCard : MonoBehaviour
             advBtn.enabled = !isPrevisu;
             if (isPrevisu)
             {
-                int cost = weaponType == Data.WeaponType.Ship ? Data.I.pref_nbShip[itemID] : weaponType == Data.WeaponType.Actif ? Data.I.pref_nbActif[itemID] : Data.I.pref_nbPassif[itemID];
+                int nbCards = weaponType == Data.WeaponType.Ship ? Data.I.pref_nbShip[itemID] : weaponType == Data.WeaponType.Actif ? Data.I.pref_nbActif[itemID] : Data.I.pref_nbPassif[itemID];
                 int amountNeeded = Data.NbCardsRequired(weaponType, itemID);
                 if (Data.GetItemTiers(weaponType, itemID) >= Data.maxTransfoItem)
                 {
@@ -333,10 +333,10 @@ public class SelectCard : MonoBehaviour
                 }
                 else
                 {
-                    txt_exp.text = cost.ToString() + "/" + amountNeeded.ToString();
+                    txt_exp.text = nbCards.ToString() + "/" + amountNeeded.ToString();
                     // Gauge fill is owned over needed, e.g. 6/10 gives 0.6; at max tier it shows
                     // "MAX" and full.
-                    gaugeSlider.value = (float)cost / (float)amountNeeded;
+                    gaugeSlider.value = (float)nbCards / (float)amountNeeded;
                 }
                 icn_used_ship.SetActive(false);
                 icn_used_actifs.SetActive(false);

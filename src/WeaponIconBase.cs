@@ -67,7 +67,7 @@ public abstract class WeaponIconBase : WeaponIconHitbox, FXShooter
         }
     }
 
-    protected ConfigIngame.BulletSpawnerConfig allocIndex(int index, bool static__)
+    protected ConfigIngame.BulletSpawnerConfig allocIndex(int index, bool isStatic)
     {
         // Returns the existing layer, so each bullet index gets at most one.
         if (configs[index] != null)
@@ -85,7 +85,7 @@ public abstract class WeaponIconBase : WeaponIconHitbox, FXShooter
         Bullets b = go.AddComponent<Bullets>();
         BulletMoverDirection bm = go.AddComponent<BulletMoverDirection>();
         // A static layer keeps its mover disabled, so its bullets do not move.
-        bm.enabled = !static__;
+        bm.enabled = !isStatic;
         b.mode = ConfigLevelSelector.I != null ? ConfigLevelSelector.I.playersBulletMover[index].bullets.mode : ConfigIngame.I.playersBulletMover[index].bullets.mode;
         b.shader = ConfigLevelSelector.I != null ? ConfigLevelSelector.I.playersBulletMover[index].bullets.shader : ConfigIngame.I.playersBulletMover[index].bullets.shader;
         b.kind = ConfigLevelSelector.I != null ? ConfigLevelSelector.I.playersBulletMover[index].bullets.kind : ConfigIngame.I.playersBulletMover[index].bullets.kind;

@@ -46,7 +46,7 @@ public abstract class WeaponIconHitbox : MonoBehaviour {
     /// Creates a full-stretch particle layer under the player, placed first among siblings so it
     /// draws behind the player image.
     /// </summary>
-    protected Particule allocShootFX( bool realTime , bool static___ ) {
+    protected Particule allocShootFX( bool realTime , bool isStatic ) {
         GameObject go_ps = new GameObject("Particle" , typeof(RectTransform));
         go_ps.transform.SetParent( player.transform );
         go_ps.transform.localScale = Vector3.one;
@@ -65,7 +65,7 @@ public abstract class WeaponIconHitbox : MonoBehaviour {
             ConfigLevelSelector.I.playersBulletMover[0].bullets.shader : ConfigIngame.I.playersBulletMover[0].bullets.shader;
         particule_fx.global_time = realTime;
         // A static icon keeps the component disabled so it does not update on its own.
-        particule_fx.enabled = !static___;
+        particule_fx.enabled = !isStatic;
         return particule_fx;
     }
 
