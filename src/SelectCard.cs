@@ -117,13 +117,13 @@ public class SelectCard : MonoBehaviour
                     {
                         if (isSimpleCard || weaponStaticIcon.particule_FX == null)
                         {
-                            // Static previews clamp the shown tier to 0..2 so the
+                            // Static previews clamp the shown tier to 0..maxTransfoItem so the
                             // next-transformation view never goes out of range.
                             int tier = Data.GetItemTiers(weaponType, itemID) + (showNextTransfo ? 1 : 0);
                             if (tier < 0)
                                 tier = 0;
-                            if (tier > 2)
-                                tier = 2;
+                            if (tier > Data.maxTransfoItem)
+                                tier = Data.maxTransfoItem;
                             if (weaponStaticIcon.weaponIndex != itemID || weaponStaticIcon.tierIndex != tier)
                             {
                                 weaponStaticIcon.weaponIndex = itemID;

@@ -65,7 +65,7 @@ public class SelectDifficulties : MonoBehaviour
         //Pour vérifier si c'est le curseur le plus au fond qui est bon
         //(telle réussite n'est pas déverrouillé, mais telle réussite est validée dans la difficulté suivante)
         int i = 0;
-        for (int j = 0; j < 3; j++)
+        for (int j = 0; j < Data.nbDifficulties; j++)
         {
             // Picks the position after the furthest difficulty whose first mission is done, capped
             // at 2.
