@@ -117,13 +117,13 @@ public class SelectCard : MonoBehaviour
                     {
                         if (isSimpleCard || weaponStaticIcon.particule_FX == null)
                         {
-                            // Static previews clamp the shown tier to 0..2 so the
+                            // Static previews clamp the shown tier to 0..maxTransfoItem so the
                             // next-transformation view never goes out of range.
                             int tier = Data.GetItemTiers(weaponType, itemID) + (showNextTransfo ? 1 : 0);
                             if (tier < 0)
                                 tier = 0;
-                            if (tier > 2)
-                                tier = 2;
+                            if (tier > Data.maxTransfoItem)
+                                tier = Data.maxTransfoItem;
                             if (weaponStaticIcon.weaponIndex != itemID || weaponStaticIcon.tierIndex != tier)
                             {
                                 weaponStaticIcon.weaponIndex = itemID;
@@ -153,7 +153,7 @@ public class SelectCard : MonoBehaviour
                         laserItemID = itemID;
                         for (int i = 0; i < GameLib.I.l_weapons[itemID].tiersLaser.Count; i++)
                         {
-                            GameObject go = (GameObject)Instantiate(GameLib.I.l_weapons[itemID].tiersLaser[i], Vector3.zero, Quaternion.identity);
+                            GameObject go = Instantiate(GameLib.I.l_weapons[itemID].tiersLaser[i], Vector3.zero, Quaternion.identity);
                             go.transform.SetParent(laserHolder);
                             go.transform.localPosition = Vector3.zero;
                             go.transform.localScale = Vector3.one;
@@ -324,7 +324,7 @@ public class SelectCard : MonoBehaviour
             advBtn.enabled = !isPrevisu;
             if (isPrevisu)
             {
-                int cost = weaponType == Data.WeaponType.Ship ? Data.I.pref_nbShip[itemID] : weaponType == Data.WeaponType.Actif ? Data.I.pref_nbActif[itemID] : Data.I.pref_nbPassif[itemID];
+                int nbCards = weaponType == Data.WeaponType.Ship ? Data.I.pref_nbShip[itemID] : weaponType == Data.WeaponType.Actif ? Data.I.pref_nbActif[itemID] : Data.I.pref_nbPassif[itemID];
                 int amountNeeded = Data.NbCardsRequired(weaponType, itemID);
                 if (Data.GetItemTiers(weaponType, itemID) >= Data.maxTransfoItem)
                 {
@@ -333,10 +333,10 @@ public class SelectCard : MonoBehaviour
                 }
                 else
                 {
-                    txt_exp.text = cost.ToString() + "/" + amountNeeded.ToString();
+                    txt_exp.text = nbCards.ToString() + "/" + amountNeeded.ToString();
                     // Gauge fill is owned over needed, e.g. 6/10 gives 0.6; at max tier it shows
                     // "MAX" and full.
-                    gaugeSlider.value = (float)cost / (float)amountNeeded;
+                    gaugeSlider.value = (float)nbCards / (float)amountNeeded;
                 }
                 icn_used_ship.SetActive(false);
                 icn_used_actifs.SetActive(false);
