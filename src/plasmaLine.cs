@@ -44,9 +44,9 @@ public class plasmaLine : MaskableGraphic {
 	static public Color Color0x( int c ) {
 		int a = c & 0xFF;
 		int b = ( c >> 8 ) & 0xFF;
-		int rr = ( c >> 16 ) & 0xFF;
-		int g = ( c >> 24 ) & 0xFF;
-		return new Color( g / 256.0f, rr / 256.0f, b / 256.0f, a / 256.0f );
+		int g = ( c >> 16 ) & 0xFF;
+		int r = ( c >> 24 ) & 0xFF;
+		return new Color( r / 256.0f, g / 256.0f, b / 256.0f, a / 256.0f );
 	}
 	public Color colorDebut( int level ) {
 		return colors[ level ];
