@@ -65,29 +65,29 @@ public class SpriteDeformee : MaskableGraphic {
 		liL.Add(new L(1, 2));
 		liL.Add(new L(2, 0));
 		for (int i = 3; i < li.Count; ++i) {
-			T filsdepetesse = liT.Find(t_ => triangleContains(li, t_, i));
-			if (filsdepetesse != null) {
+			T container = liT.Find(t_ => triangleContains(li, t_, i));
+			if (container != null) {
 				// ce point est dans un triangle, on supprime le triangle contenant et on le coupe
-				liT.Remove(filsdepetesse);
-				liT.Add(new T(filsdepetesse.i1, filsdepetesse.i2, i));
-				liT.Add(new T(filsdepetesse.i2, filsdepetesse.i3, i));
-				liT.Add(new T(filsdepetesse.i3, filsdepetesse.i1, i));
-				liL.Add(new L(filsdepetesse.i1, i));
-				liL.Add(new L(filsdepetesse.i2, i));
-				liL.Add(new L(filsdepetesse.i3, i));
+				liT.Remove(container);
+				liT.Add(new T(container.i1, container.i2, i));
+				liT.Add(new T(container.i2, container.i3, i));
+				liT.Add(new T(container.i3, container.i1, i));
+				liL.Add(new L(container.i1, i));
+				liL.Add(new L(container.i2, i));
+				liL.Add(new L(container.i3, i));
 			}
 			else {
 				for (int j = 0; j < liL.Count; ++j) {
-					bool broToilsdepetessrash = liL.Exists((m) => linecut(li, m, liL[j].i1, i) || linecut(li, m, liL[j].i2, i) );
-					if (broToilsdepetessrash == false) {
+					bool crossesALine = liL.Exists((m) => linecut(li, m, liL[j].i1, i) || linecut(li, m, liL[j].i2, i) );
+					if (crossesALine == false) {
 						T t = new T(i, liL[j].i1, liL[j].i2);
 						// on verifie que le triangle généré ne recoupe pas un autre triangle
-						bool backtropolis = false;
+						bool containsAPoint = false;
 						for (int x = 0; x < i; ++x) {
 							if (x == liL[j].i1 || x == liL[j].i2) continue;
-							if (triangleContains(li, t, x)) { backtropolis = true; break; }
+							if (triangleContains(li, t, x)) { containsAPoint = true; break; }
 						}
-						if (backtropolis == false) {
+						if (containsAPoint == false) {
 							// on crée le triangle
 							liT.Add(t);
 							liL.Add(new L(liL[j].i1, i));
