@@ -188,15 +188,15 @@ public class plasmaSize : PlayerComponent {
 		Bullets.BulletData bd = null;
 
 		for( int i = 0; i < ennemys.Count; i++ ) {
-			var bm99 = ennemys[ i ].bm.bullets;
+			var bm = ennemys[ i ].bm.bullets;
 			var bl = ennemys[ i ].bl;
-			for( int j = 0; j < bm99.count; j++ ) {
+			for( int j = 0; j < bm.count; j++ ) {
 				if( bl.life[ j ] <= 0 ) continue;
 
-				var data = bm99.bullets[ j ];
-				float data_size = data.size * bm99.s[ data.sprite ].contentSize;
+				var data = bm.bullets[ j ];
+				float data_size = data.size * bm.s[ data.sprite ].contentSize;
 
-				if( data.center.y < 1 && bm99.hitLaser( data.center,data_size,playerPos,scaledDx ) ) {
+				if( data.center.y < 1 && bm.hitLaser( data.center,data_size,playerPos,scaledDx ) ) {
 					if( bd == null || bd.center.y > data.center.y ) {
 						bd = data;
 						id = j;
@@ -216,23 +216,23 @@ public class plasmaSize : PlayerComponent {
 	/// gives sqrt(0), so the result is the centre y.
 	/// </summary>
 	public static Vector2 GetCircleIntersection( Rect rect,Vector2 center,float radius ) {
-		float yc;
+		float xc;
 		if( center.x < rect.xMin ) {
-			yc = rect.xMin;
+			xc = rect.xMin;
 		} else if( center.x > rect.xMax ) {
-			yc = rect.xMax;
+			xc = rect.xMax;
 		} else {
 			float ypos = Mathf.Max( rect.yMin,center.y-radius );
 			return new Vector2( center.x,ypos );
 
 		}
-		float dx = yc-center.x;
+		float dx = xc-center.x;
 		float dy2 = radius * radius-dx * dx;
 		if( dy2 < 0 ) {
 			dy2 = 0;
 		}
 		float yy = center.y-Mathf.Sqrt( dy2 );
-		return new Vector2( yc,yy );
+		return new Vector2( xc,yy );
 	}
 
 	void OnDrawGizmos() {
