@@ -40,7 +40,7 @@ public class Rope : MaskableGraphic
 	/// = 1.
 	/// </summary>
 	float penche_factor(int i, float ntraits) {
-		float t = (float)i / (float)ntraits;
+		float t = (float)i / ntraits;
 		return t*(1-t)*4;
 	}
 	

@@ -29,7 +29,7 @@ public class SpeedOfLightFX : MonoBehaviour {
         {
             for (int i = 0; i < nbElem; i++)
             {
-                GameObject go = (GameObject)Instantiate(prefab_star, Vector3.zero, Quaternion.identity);
+                GameObject go = Instantiate(prefab_star, Vector3.zero, Quaternion.identity);
                 go.transform.SetParent(transform);
                 stars.Add(go.GetComponent<TrailRenderer>());
                 anims.Add(null);

@@ -84,17 +84,17 @@ public class plasmaLine : MaskableGraphic {
 	public float x( float i ) {
 		float t = staticDemo ? 0 : Time.time;
 
-		float iama = ( (float) i ) / (float) count;
+		float iama = i / (float) count;
 		switch( modeI ) {
 		case 0:
-		return 0.5f - Mathf.Cos( ( t + deltatime ) * speed - iama * npoints ) * ( (float) ( i ) / count ) * ( (float) ( count - i ) / count );
+		return 0.5f - Mathf.Cos( ( t + deltatime ) * speed - iama * npoints ) * ( i / count ) * ( ( count - i ) / count );
 		case 1:
-		return 0.5f - Mathf.Cos( ( t + deltatime ) * speed + iama * npoints ) * ( (float) ( i ) / count ) * 0.5f;
+		return 0.5f - Mathf.Cos( ( t + deltatime ) * speed + iama * npoints ) * ( i / count ) * 0.5f;
 		case 2:
 		return 1f / 2f;
 		case 3:
 		float val = Mathf.Sin( ( t + deltatime ) * speed + iama * npoints );
-		return 1f / 2f + val * val*val*val*val*( (float) ( i ) / count ) * ( (float) ( count - i ) / count );
+		return 1f / 2f + val * val*val*val*val*( i / count ) * ( ( count - i ) / count );
 
 		default:
 		if( noise == null ) {

@@ -130,7 +130,7 @@ public class pointillés : MaskableGraphic {
 			float w = fixed_nb_traits ?
 				notNormalizedOffset.magnitude
 				:
-				max_w_traits / (float)(size.y);
+				max_w_traits / size.y;
 
 			Vector2 offset = normalized(notNormalizedOffset, size) * w/2f;
 
