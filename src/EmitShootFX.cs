@@ -158,7 +158,7 @@ public class EmitShootFX : ScriptableObject
 					p2.color = _triangles[j].point2.color;
 					p3.color = _triangles[j].point3.color;
 					
-					int bullet = p.AddBullet(alpha , scale ,size,null, sprites[currentSpriteID],center, p1,p2,p3,g1,g2,id1,id2,speed);
+					p.AddBullet(alpha , scale ,size,null, sprites[currentSpriteID],center, p1,p2,p3,g1,g2,id1,id2,speed);
 				}
 			}
 			
