@@ -84,16 +84,16 @@ public class plasmaLine : MaskableGraphic {
 	public float x( float i ) {
 		float t = staticDemo ? 0 : Time.time;
 
-		float iama = i / (float) count;
+		float y01 = i / (float) count;
 		switch( modeI ) {
 		case 0:
-		return 0.5f - Mathf.Cos( ( t + deltatime ) * speed - iama * npoints ) * ( i / count ) * ( ( count - i ) / count );
+		return 0.5f - Mathf.Cos( ( t + deltatime ) * speed - y01 * npoints ) * ( i / count ) * ( ( count - i ) / count );
 		case 1:
-		return 0.5f - Mathf.Cos( ( t + deltatime ) * speed + iama * npoints ) * ( i / count ) * 0.5f;
+		return 0.5f - Mathf.Cos( ( t + deltatime ) * speed + y01 * npoints ) * ( i / count ) * 0.5f;
 		case 2:
 		return 1f / 2f;
 		case 3:
-		float val = Mathf.Sin( ( t + deltatime ) * speed + iama * npoints );
+		float val = Mathf.Sin( ( t + deltatime ) * speed + y01 * npoints );
 		return 1f / 2f + val * val*val*val*val*( i / count ) * ( ( count - i ) / count );
 
 		default:
@@ -102,7 +102,7 @@ public class plasmaLine : MaskableGraphic {
 			// count does not rebuild it.
 			noise = new Noise( count + 2,200 );
 		}
-		return 0.5f + noise.perlin( iama * npoints,( t + deltatime ) * speed % 90 ) / 2;
+		return 0.5f + noise.perlin( y01 * npoints,( t + deltatime ) * speed % 90 ) / 2;
 	}
 	}
 	/// <summary>
@@ -147,7 +147,7 @@ public class plasmaLine : MaskableGraphic {
 	public Color colorLerp( Color a,Color b,float f ) {
 		return Color.Lerp( a,b,f );
 	}
-	float Higrequeuv( int i ) {
+	float UvY( int i ) {
 		float t = staticDemo ? 0 : Time.time;
 
 
@@ -156,7 +156,7 @@ public class plasmaLine : MaskableGraphic {
 		float part = 1 - ( ( i + t * 5 ) % 2 );
 		return 0.4f + part * 0.2f;
 	}
-	float HigrequeuvBCP( float i,int part ) {
+	float UvYBeaucoup( float i,int part ) {
 		// Maps i into 0..1 within segment "part" of the count/repeat samples each. Example: count
 		// 20, repeat 4, part 1 gives first = 5, and i = 7.5 maps to 0.5.
 		float first = (float) ( ( part ) * count ) / repeat;
@@ -167,19 +167,19 @@ public class plasmaLine : MaskableGraphic {
 	/// Adds one row of four vertices: outer left, inner left, inner right and outer right, with U
 	/// at 0, 0.3, 0.7 and 1. Triangles index the rows in groups of four.
 	/// </summary>
-	void addPTLine( VertexHelper toFill,float i,Vector4 v,Vector4 uv,float higreque,float higrequeuv ) {
+	void addPTLine( VertexHelper toFill,float i,Vector4 v,Vector4 uv,float y01,float uvY ) {
 		Color color = Color.white;
 
 		if( disableColoration ) {
-			color.a = colorLerp( colorDebut( level ),colorFin( level ),higreque ).a;
+			color.a = colorLerp( colorDebut( level ),colorFin( level ),y01 ).a;
 		} else {
-			color = colored ? this.color : colorLerp( colorDebut( level ),colorFin( level ),higreque );
+			color = colored ? this.color : colorLerp( colorDebut( level ),colorFin( level ),y01 );
 		}
 		color = new Color( color.r,color.g,color.b,color.a );
-		toFill.AddVert( appuv( v,new Vector2( 0,higreque ) ),color,appuv( uv,new Vector2( 0,higrequeuv ) ) );
-		toFill.AddVert( appuv( v,new Vector2( x1( i ),higreque ) ),color,appuv( uv,new Vector2( 0.3f,higrequeuv ) ) );
-		toFill.AddVert( appuv( v,new Vector2( x2( i ),higreque ) ),color,appuv( uv,new Vector2( 0.7f,higrequeuv ) ) );
-		toFill.AddVert( appuv( v,new Vector2( 1,higreque ) ),color,appuv( uv,new Vector2( 1,higrequeuv ) ) );
+		toFill.AddVert( appuv( v,new Vector2( 0,y01 ) ),color,appuv( uv,new Vector2( 0,uvY ) ) );
+		toFill.AddVert( appuv( v,new Vector2( x1( i ),y01 ) ),color,appuv( uv,new Vector2( 0.3f,uvY ) ) );
+		toFill.AddVert( appuv( v,new Vector2( x2( i ),y01 ) ),color,appuv( uv,new Vector2( 0.7f,uvY ) ) );
+		toFill.AddVert( appuv( v,new Vector2( 1,y01 ) ),color,appuv( uv,new Vector2( 1,uvY ) ) );
 	}
 	int nextPartMod( float i,float dec ) {
 		// Requires repeat non-zero and count >= repeat, otherwise this divides by zero.
@@ -210,25 +210,25 @@ public class plasmaLine : MaskableGraphic {
 			// Scroll offset: the texture repeats every count/repeat samples and speedup sets how
 			// fast it scrolls.
 			float dec2 = ( t * speedup % 1 ) * count / repeat;
-			float prehp = HigrequeuvBCP( -dec2,part );
+			float prehp = UvYBeaucoup( -dec2,part );
 			addPTLine( toFill,0,v,uv,0,prehp );
 			// Starts at the fractional part of the scroll, so rows slide smoothly instead of
 			// jumping by whole samples.
 			for( float i = dec2 % 1f; i<c; i++ ) {
-				float higreque = i / c;
-				float hp = HigrequeuvBCP( i-dec2,part );
+				float y01 = i / c;
+				float hp = UvYBeaucoup( i-dec2,part );
 				if( hp > 1.001 ) {
 					Debug.LogError( "i="+i+" dec="+dec2+" part="+part+" hp="+hp+" prev="+prehp+" mod="+nextPartMod( i-1,dec2 ) );
 					hp = 1;
 				}
 
-				addPTLine( toFill,i,v,uv,higreque,hp );
+				addPTLine( toFill,i,v,uv,y01,hp );
 				prehp = hp;
 				hstart++;
 				if( nextPart( i,dec2 ) ) {
 					// At a segment boundary a duplicate row with V = 0 is added, so the texture
 					// restarts without stretching across the seam.
-					addPTLine( toFill,i,v,uv,higreque,0 );
+					addPTLine( toFill,i,v,uv,y01,0 );
 					hstart++;
 
 					part++;
@@ -236,7 +236,7 @@ public class plasmaLine : MaskableGraphic {
 				}
 			}
 
-			addPTLine( toFill,c,v,uv,1,HigrequeuvBCP( c-dec2,part ) );
+			addPTLine( toFill,c,v,uv,1,UvYBeaucoup( c-dec2,part ) );
 			hstart++;
 
 
@@ -257,14 +257,14 @@ public class plasmaLine : MaskableGraphic {
 			toFill.AddVert( appuv( v,new Vector2( x1( 0 ),0 ) ),colorDebut( level ),appuv( uv,new Vector2( 1,0 ) ) );
 
 			for( int i = 1; i<c-1; i++ ) {
-				float higreque = (float) i / (float) ( c-1 );
-				float higrequeuv = Higrequeuv( i );
-				Color color = colorLerp( colorDebut( level ),colorFin( level ),higreque );
+				float y01 = (float) i / (float) ( c-1 );
+				float uvY = UvY( i );
+				Color color = colorLerp( colorDebut( level ),colorFin( level ),y01 );
 
 				if( i%2==0 ) {
-					toFill.AddVert( appuv( v,new Vector2( x1( i ),higreque ) ),color,appuv( uv,new Vector2( 0,higrequeuv ) ) );
+					toFill.AddVert( appuv( v,new Vector2( x1( i ),y01 ) ),color,appuv( uv,new Vector2( 0,uvY ) ) );
 				} else {
-					toFill.AddVert( appuv( v,new Vector2( x2( i ),higreque ) ),color,appuv( uv,new Vector2( 1,higrequeuv ) ) );
+					toFill.AddVert( appuv( v,new Vector2( x2( i ),y01 ) ),color,appuv( uv,new Vector2( 1,uvY ) ) );
 				}
 			}
 
