@@ -9,7 +9,7 @@ public class AngleCorrecteur : MonoBehaviour
 	{
 		// Turn rate per frame is pi*60 times delta time, capped at 1 so a long frame never turns
 		// past the target angle.
-		float speed = Mathf.Min(1f,bm.bullets.papierAMusique.deltaTime*3.1415927f*60f);
+		float speed = Mathf.Min(1f,bm.bullets.papierAMusique.deltaTime*Mathf.PI*60f);
 		for(int i = 0; i < bm.bullets.count; i++)
 		{
 			Vector2 pos = bm.bullets.bullets[i].center;

@@ -8,7 +8,7 @@ public class AngleCorrecteurToPlayer : MonoBehaviour
 	{
 		// Slower homing than AngleCorrecteur: pi*2 per second, capped at a full correction per
 		// frame.
-		float speed = Mathf.Min(1f,bm.bullets.papierAMusique.deltaTime*3.1415927f*2f);
+		float speed = Mathf.Min(1f,bm.bullets.papierAMusique.deltaTime*Mathf.PI*2f);
 		for(int i = 0; i < bm.bullets.count; i++)
 		{
 			Vector2 pos = bm.bullets.bullets[i].center;
