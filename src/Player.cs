@@ -375,7 +375,7 @@ public class Player : MonoBehaviour, FXShooter
         {
             if (currentLaser == null)
             {
-                GameObject lazerExtended = (GameObject)GameObject.Instantiate(GameLib.I.l_weapons[weapon].tiersLaser[Data.GetItemTiers(Data.WeaponType.Ship, weapon)], Vector3.zero, Quaternion.identity);
+                GameObject lazerExtended = GameObject.Instantiate(GameLib.I.l_weapons[weapon].tiersLaser[Data.GetItemTiers(Data.WeaponType.Ship, weapon)], Vector3.zero, Quaternion.identity);
                 RectTransform rect = lazerExtended.GetComponent<RectTransform>();
                 rect.SetParent(extendedWeaponsContainer.transform);
                 rect.localScale = Vector3.one;
@@ -840,8 +840,7 @@ public class Player : MonoBehaviour, FXShooter
         {
             Color hnC = GlobalWeapons.I.overrideWeapon ? GlobalWeapons.I.overrideColor : currentWeapon >= 0 ? ((BulletWeaponScriptable)curWeapon.seqs[0].getItem(0)).bulletSprite.color[bonusLevel] :
             currentLaser ? currentLaser.pL.colorFin(currentLaser.level) : Color.white;
-            Vector2 VI = new Vector2(0.5f, 0.5f);
-            hitboxFX.Emit(ConfigIngame.I.particules_hitbox, VI, 7.5f, hnC, 1);
+            hitboxFX.Emit(ConfigIngame.I.particules_hitbox, new Vector2(0.5f, 0.5f), 7.5f, hnC, 1);
         }
     }
 
