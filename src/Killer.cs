@@ -67,9 +67,9 @@ public class Killer : MonoBehaviour {
                         if (GlobalWeapons.I.overrideWeapon) {
                             GlobalWeapons.I.OnWeaponHit();
                         } else {
-                            int wamo = Player.Current.currentWeaponID;
-                            var clip = GameLib.I.l_weapons[wamo].sound;
-                            if (clip != null && GameLib.I.l_weapons[wamo].playSound) {
+                            int weaponID = Player.Current.currentWeaponID;
+                            var clip = GameLib.I.l_weapons[weaponID].sound;
+                            if (clip != null && GameLib.I.l_weapons[weaponID].playSound) {
                                 SoundEventManager.I.PlayLocked(clip);
                             }
                         }

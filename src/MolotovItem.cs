@@ -63,9 +63,9 @@ public class MolotovItem : WeaponItem
 		// hitbox emits at most once per _minTimeBetweenHit on that enemy's music clock.
 		System.Action<int,int> emitHit = (int ie,int ib) =>
 		{// Emit in ennemies hitboxes
-			ConfigIngame.BulletSEnnemyConfig coucou = ConfigIngame.I.all_ennemys_config[ie];
+			ConfigIngame.BulletSEnnemyConfig config = ConfigIngame.I.all_ennemys_config[ie];
 			// Time since this hitbox last showed a hit particle.
-			float dt = coucou.bl.b.papierAMusique.time - coucou.bl.lastHitParticle[ib];
+			float dt = config.bl.b.papierAMusique.time - config.bl.lastHitParticle[ib];
 
 			if(dt > _minTimeBetweenHit)
 			{

@@ -79,16 +79,16 @@ public class Score : MonoBehaviour {
 
     public void CheckTextEvent()
     {
-        bool isTrue = false;
+        bool milestoneReached = false;
         // Milestones must be passed in order: each tier only fires once the previous one has, so a
         // jump from 24 to 60 shows tier 1 now and tier 2 on a later bump.
-        if (_multiplicator >= 25 && _palierEvent == 0) { isTrue = true; }
-        else if (_multiplicator >= 50 && _palierEvent == 1) { isTrue = true; }
-        else if (_multiplicator >= 100 && _palierEvent == 2) { isTrue = true; }
-        else if (_multiplicator >= 200 && _palierEvent == 3) { isTrue = true; }
-        else if (_multiplicator >= 400 && _palierEvent == 4) { isTrue = true; }
+        if (_multiplicator >= 25 && _palierEvent == 0) { milestoneReached = true; }
+        else if (_multiplicator >= 50 && _palierEvent == 1) { milestoneReached = true; }
+        else if (_multiplicator >= 100 && _palierEvent == 2) { milestoneReached = true; }
+        else if (_multiplicator >= 200 && _palierEvent == 3) { milestoneReached = true; }
+        else if (_multiplicator >= 400 && _palierEvent == 4) { milestoneReached = true; }
 
-        if (isTrue)
+        if (milestoneReached)
         {
             _palierEvent++;
             // Tier ids start at 1 here, so _scoreInfoPerTier needs at least six entries for index
@@ -120,7 +120,7 @@ public class Score : MonoBehaviour {
 
     private float currentTimeDecrement;
     private float lastCheckDecrement;
-    private float speedDecrement2 = 200.0f;
+    private float speedDecrement = 200.0f;
 
     private void Update()
     {
@@ -138,7 +138,7 @@ public class Score : MonoBehaviour {
             txt_multiplicator.Number = _multiplicator;
             // Higher multipliers decay faster: with deltaTime 0.02 and multiplier 10 the next step
             // comes after 0.02 * 200 / 10 = 0.4 s.
-            currentTimeDecrement = Player.Current.papierAMusique.deltaTime * speedDecrement2 / _multiplicator;
+            currentTimeDecrement = Player.Current.papierAMusique.deltaTime * speedDecrement / _multiplicator;
         }
     }
 
