@@ -57,11 +57,11 @@ public class KillerBlade : MonoBehaviour {
     /// True when the blade has no polygon collider, either because its sprite index is out of range
     /// or because polyCol is null. In that case a plain circle test is used.
     /// </summary>
-    bool killerCustomCollider(Bullets.BulletData kill) {
+    bool killerCircleCollider(Bullets.BulletData kill) {
         return kill.sprite >= ConfigIngame.I.BladesColliders.Length || ConfigIngame.I.BladesColliders[kill.sprite].polyCol == null;
     }
     bool hit(BulletMover toDie, Bullets.BulletData die, float sizeDie, Bullets.BulletData kill, float sizeKill) {
-        if (killerCustomCollider(kill)) {
+        if (killerCircleCollider(kill)) {
             return toKill.bullets.hit(die.center, sizeDie, kill.center, sizeKill);
         } else {
             // Polygon case: distance from the enemy centre to the rotated, scaled blade shape,
