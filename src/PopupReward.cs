@@ -125,7 +125,7 @@ public class PopupReward : MonoBehaviour
 		
 		// Prefab
 		if (si == null) {
-			si = Instantiate(prefab_shopItem, Vector3.zero, Quaternion.identity) as ShopItem;
+			si = Instantiate(prefab_shopItem, Vector3.zero, Quaternion.identity);
 			
 			si.GetComponent<AspectRatioFitter>().enabled = false;
 			

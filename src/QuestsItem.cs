@@ -47,7 +47,7 @@ public class QuestsItem : MonoBehaviour
     }
     ShopItem instantie(RectTransform holder)
     {
-        ShopItem go = Instantiate(prefab, Vector3.zero, Quaternion.identity) as ShopItem;
+        ShopItem go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         go.transform.SetParent(holder);
         go.transform.localScale = Vector3.one;
         go.transform.localPosition = Vector3.zero;

@@ -64,7 +64,7 @@ public class ShopItem : MonoBehaviour
         card_ICN.rectTransform.offsetMin = new Vector2(0, 0);
         card_ICN.rectTransform.offsetMax = new Vector2(0, 0);
 
-        currentCard = (Object.Instantiate(cardPrefab, Vector3.zero, Quaternion.identity) as SelectCard);
+        currentCard = Object.Instantiate(cardPrefab, Vector3.zero, Quaternion.identity);
         currentCard.transform.SetParent(card_ICN.transform);
         currentCard.transform.localScale = Vector3.one;
         currentCard.transform.localPosition = Vector3.zero;
