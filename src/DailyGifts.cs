@@ -127,8 +127,7 @@ public class DailyGifts : MonoBehaviour
         {
             PluginScript.Instance.CancelInvoke(task);
         }
-        int x = Tomorrow;
-        task = PluginScript.Instance.InvokeRepeating(Reset, x, period);
+        task = PluginScript.Instance.InvokeRepeating(Reset, Tomorrow, period);
     }
 
     //Reset daily rewards if new day or new rewards if needed

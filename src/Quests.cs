@@ -27,8 +27,7 @@ public class Quests : QuestsEngine<Quests.ItemAddon> {
         /// turns "%1$d kills" into "5 kills".
         /// </summary>
         virtual public string title(int expected) {
-            string str = descr.str.Replace("%1$d", expected.ToString()).Replace("%2$d", complement);
-            return (str);
+            return descr.str.Replace("%1$d", expected.ToString()).Replace("%2$d", complement);
         }
     }
 }

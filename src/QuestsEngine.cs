@@ -98,8 +98,7 @@ public class QuestsEngineItem
     /// </summary>
     void NewVal(int _v)
     {
-        int c=countPastille;
-        ExCountPastille=c;
+        ExCountPastille=countPastille;
         toRefresh=true;
     }
     public void CallOnChanged()

@@ -128,13 +128,11 @@ public class QuestsRecompenses : MonoBehaviour
             }
             set
             {
-                int indice=_ID;
                 // The amount granted is the new value minus the current one. Setting 120 when 100
                 // is stored gives 20.
                 int qte= value-this[_ID];
-                RouletteShop.ItemType ty=_ty;
 
-                TopUI.I.giftsParam.DisplayAndGive(ty, indice, qte);
+                TopUI.I.giftsParam.DisplayAndGive(_ty, _ID, qte);
             }
         }
 
