@@ -53,15 +53,15 @@ public class GoodJob:MonoBehaviour
 
   private IEnumerator ie_crystals;
 
-  private readonly IEnumerator[] ie_medal=new IEnumerator[3];
+  private readonly IEnumerator[] ie_medal=new IEnumerator[Data.nbDifficulties];
 
-  private readonly IEnumerator[] ie_tampon=new IEnumerator[3];
+  private readonly IEnumerator[] ie_tampon=new IEnumerator[Data.nbMissions];
 
-  private bool[] objectif=new bool[3];
+  private bool[] objectif=new bool[Data.nbMissions];
 
-  private bool[] haveSpecialReward=new bool[3];
+  private bool[] haveSpecialReward=new bool[Data.nbMissions];
 
-  private bool[] isNew=new bool[3];
+  private bool[] isNew=new bool[Data.nbMissions];
 
   private bool newMedal;
 
@@ -193,13 +193,13 @@ public class GoodJob:MonoBehaviour
     int levelWorld=Data.I.pref_lastLevel.val+Data.I.pref_lastWorld.val * Data.levelsPerWorld;
     if(!this._test)
     {
-      for(int i= 0; i < 3; i++)
+      for(int i= 0; i < Data.nbMissions; i++)
       {
         this.go_tampons[i].color=Color.white;
         this.ObjectifDone(i,Data.I.pref_missionsDone[Data.I.pref_lastDifficulty.val,levelWorld,i]);
       }
 
-      for(int j = 0; j < 3; j++)
+      for(int j = 0; j < Data.nbDifficulties; j++)
       {
         this.go_medalsShadow[j].gameObject.SetActive(false);
         this.image_medals[j].color=Color.white;
@@ -208,13 +208,13 @@ public class GoodJob:MonoBehaviour
     }
     else
     {
-      for(int k = 0; k < 3; k++)
+      for(int k = 0; k < Data.nbMissions; k++)
       {
         this.go_tampons[k].color=Color.white;
         this.ObjectifDone(k,false);
       }
 
-      for(int l= 0; l < 3; l++)
+      for(int l= 0; l < Data.nbDifficulties; l++)
       {
         this.go_medalsShadow[l].gameObject.SetActive(false);
         this.image_medals[l].color=Color.white;
@@ -280,7 +280,7 @@ public class GoodJob:MonoBehaviour
       this.DifficultyDone(Data.I.pref_lastDifficulty.val,true,true);
     }
 
-    for(int i= 0; i < 3; i++)
+    for(int i= 0; i < Data.nbMissions; i++)
     {
       this.isNew[i]=false;
     }

@@ -83,7 +83,7 @@ public class PopupReward : MonoBehaviour
 		// matches the id that gets shown.
 		if (type == RouletteShop.ItemType.RandomConso) {
 			type = RouletteShop.ItemType.Consommable;
-			id = UnityEngine.Random.Range (0,3);
+			id = UnityEngine.Random.Range (0,Data.nbConso);
 		}
 
 		itemConfig.itemType = type;
