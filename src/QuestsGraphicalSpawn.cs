@@ -17,19 +17,19 @@ public class QuestsGraphicalSpawn : MonoBehaviour
 
 		for(int i=0;i<n;i++)
 		{
-			QuestsItem batline=Instantiate(prefab);
-            batline.rt.SetParent(parent);
-            batline.rt.offsetMax=batline.rt.offsetMin=Vector2.zero;
+			QuestsItem card=Instantiate(prefab);
+            card.rt.SetParent(parent);
+            card.rt.offsetMax=card.rt.offsetMin=Vector2.zero;
 			// Splits the parent vertically into n equal bands from the top; with n=5, card 0 spans
 			// anchor y 0.8 to 1.
-			batline.rt.anchorMin = new Vector2(0,1f-(i+1)/N);
-			batline.rt.anchorMax = new Vector2(1,1f-(i+0)/N);
-            batline.rt.localScale=Vector3.one;
-            batline.gameObject.layer=parent.gameObject.layer;
-            batline.item = q.items[i];
-            batline.indice=i;
-            batline.ui=ui;
-            batline.enabled=true;
+			card.rt.anchorMin = new Vector2(0,1f-(i+1)/N);
+			card.rt.anchorMax = new Vector2(1,1f-(i+0)/N);
+            card.rt.localScale=Vector3.one;
+            card.gameObject.layer=parent.gameObject.layer;
+            card.item = q.items[i];
+            card.indice=i;
+            card.ui=ui;
+            card.enabled=true;
 		}
 	}
 	void LateUpdate () {
