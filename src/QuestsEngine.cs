@@ -107,6 +107,15 @@ public class QuestsEngineItem
         OnChanged(ExCountPastille);
     }
 }
+/// <summary>
+/// Per-quest ranks, base values and max ranks are stored as int arrays. daily marks the daily set.
+/// </summary>
+public abstract class QuestsEngineBase : MonoBehaviour {
+    public bool daily = false;
+    public ScriptFieldPlayerPreferenceArrayInt achievment_Rang;
+    public ScriptFieldPlayerPreferenceArrayInt base_value;
+    public ScriptFieldPlayerPreferenceArrayInt maxrang;
+}
 public class QuestsEngine<T> : QuestsEngineBase
     where T : QuestsEngineItem
 {

@@ -94,13 +94,3 @@ public class SelectIntObservable {
         }
     }
 }
-
-/// <summary>
-/// Per-quest ranks, base values and max ranks are stored as int arrays. daily marks the daily set.
-/// </summary>
-public abstract class QuestsEngineBase : MonoBehaviour {
-    public bool daily = false;
-    public ScriptFieldPlayerPreferenceArrayInt achievment_Rang;
-    public ScriptFieldPlayerPreferenceArrayInt base_value;
-    public ScriptFieldPlayerPreferenceArrayInt maxrang;
-}
