@@ -4,7 +4,3 @@
 public class RadioConfigUIMode : RadioPlayerPrefEnum<Data.ConfigUIMode, PlayerPreferenceEnumConfigUIMode, ScriptFieldPlayerPreferenceEnumConfigUIMode>
 {
 }
-
-public class RadioMoverDigitMode : RadioPlayerPrefEnum<PlayerMoverDigit.Mode, PlayerPreferenceEnumMoverDigitMode, ScriptFieldPlayerPreferenceEnumMoverDigitMode>
-{
-}

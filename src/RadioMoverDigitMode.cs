@@ -1,0 +1,3 @@
+public class RadioMoverDigitMode : RadioPlayerPrefEnum<PlayerMoverDigit.Mode, PlayerPreferenceEnumMoverDigitMode, ScriptFieldPlayerPreferenceEnumMoverDigitMode>
+{
+}
