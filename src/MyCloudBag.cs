@@ -125,7 +125,7 @@ public class MyCloudBag : Cloud.DataBag {
     /// Returns true when the cloud bytes should replace local values. Fields are compared in
     /// priority order, and the first one that differs decides.
     /// </summary>
-    public override bool OverrideValues(byte[] datasss, Dictionary<string,int> offsets, Dictionary<string,int> lengths) {
+    public override bool OverrideValues(byte[] cloudData, Dictionary<string,int> offsets, Dictionary<string,int> lengths) {
         
         // Purchase state is checked first, so a copy with a higher value always wins, whatever its
         // other progress.
@@ -134,7 +134,7 @@ public class MyCloudBag : Cloud.DataBag {
             }) {
             // Reads a 4-byte int at the field's offset; a key absent from offsets throws
             // KeyNotFoundException.
-            int val = BitConverter.ToInt32(datasss, offsets[key(pr)]);
+            int val = BitConverter.ToInt32(cloudData, offsets[key(pr)]);
             int lhs = pr.val;
             if(val > lhs ) {
                 return true;
@@ -149,8 +149,8 @@ public class MyCloudBag : Cloud.DataBag {
             }) {
             
             int offset = offsets[key(pr)];
-            long val_spent= CloudUtils.GetTransactionSpent(datasss, offset);
-            int val = CloudUtils.GetTransactionVal(datasss, offset);
+            long val_spent= CloudUtils.GetTransactionSpent(cloudData, offset);
+            int val = CloudUtils.GetTransactionVal(cloudData, offset);
             int rhs = pr.val;
             long rhs_spent= pr.spent;
             
@@ -177,7 +177,7 @@ public class MyCloudBag : Cloud.DataBag {
                 Data.I.pref_nbFreeShop
             }) {
             
-            int val = BitConverter.ToInt32(datasss, offsets[key(pr)]);
+            int val = BitConverter.ToInt32(cloudData, offsets[key(pr)]);
             int lhs = pr.val;
             if(val > lhs ) {
                 return true;
