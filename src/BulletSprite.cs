@@ -124,20 +124,20 @@ public class BulletSprite : ScriptableObject
         Vector4 inner = DataUtility.GetInnerUV(s);
         Vector4 outer = DataUtility.GetOuterUV(s);
         Vector2 center = Bullets.appuv(inner, new Vector2(s.pivot.x / s.rect.width, s.pivot.y / s.rect.height));
-        List<Vector2> rmd = Corners(outer);
+        List<Vector2> cornerUVs = Corners(outer);
         // Scales the texture to a unit box so non-square textures keep their aspect. For example,
         // a 256x128 texture gives sizeMe = (1, 0.5).
         float maxxy = Mathf.Max(s.texture.width, s.texture.height);
         Vector2 sizeMe = new Vector2(s.texture.width / maxxy, s.texture.height / maxxy);
-        List<Vector2> mdrm = rmd.ConvertAll(p => Vector2.Scale(sizeMe, p - center));
+        List<Vector2> cornerOffsets = cornerUVs.ConvertAll(p => Vector2.Scale(sizeMe, p - center));
         float width = (inner.z - inner.x) * sizeMe.x;
         float height = (inner.w - inner.y) * sizeMe.y;
         // Half the diagonal of a square whose side is the larger dimension. For example, a side of
-        // 1 gives md = 0.7071, so a corner at that distance gets dist 1.
-        float md = Mathf.Max(width, height) * Mathf.Sqrt(2) / 2;
-        float[] angulars = mdrm.ConvertAll(p => Mathf.Atan2(p.y, p.x)).ToArray();
-        float[] dists = mdrm.ConvertAll(p => p.magnitude / md).ToArray();
-        return new SprRenderInfo(rmd.ToArray(), angulars, dists);
+        // 1 gives halfDiagonal = 0.7071, so a corner at that distance gets dist 1.
+        float halfDiagonal = Mathf.Max(width, height) * Mathf.Sqrt(2) / 2;
+        float[] angulars = cornerOffsets.ConvertAll(p => Mathf.Atan2(p.y, p.x)).ToArray();
+        float[] dists = cornerOffsets.ConvertAll(p => p.magnitude / halfDiagonal).ToArray();
+        return new SprRenderInfo(cornerUVs.ToArray(), angulars, dists);
     }
     static float angular(Vector2 d, Sprite s)
     {
